@@ -1,0 +1,3025 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using PrineDor.SDK.Devices;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using SOCRField = PrineDor.SDK.OCR.COCRLib.SOCRField;
+
+
+namespace PrineDor.SDK.Document
+{
+    public class CDocumentLib
+    {
+        public struct SDocumentInfo
+        {
+            public eDocumentType DocumentType;
+
+            public string DocumentSubType;
+
+            public eDocumentRegion DocumentRegion;
+
+            public eDocumentCountry DocumentCountry;
+
+            public eDocumentState DocumentState;
+
+            public List<PrineDor.SDK.OCR.COCRLib.SOCRField> Fields;
+
+            public Bitmap FaceImage;
+
+            public Bitmap SignatureImage;
+
+        }
+        struct SBestMatch
+        {
+            public string Value;
+            public double MatchPrecentage;
+        }
+
+        public enum eDocumentRegion
+        {
+            NotFound = -1,
+            USA,
+            Canada,
+            South_America,
+            Europe,
+            Australia,
+            Asia,
+            Africa,
+            GGeneral_Documents
+        }
+
+        public enum eDocumentType
+        {
+            NotFound = -1,
+            DL,
+            Minor_DL,
+            ID,
+            Passport,
+   
+        }
+
+        public enum eDocumentState
+        {
+            NotFound = -1,
+            None = -2,
+            Alabama = 0,
+            American_Samoa,
+            Alaska,
+            Arizona,
+            Arkansas,
+            California,
+            Colorado,
+            Connecticut,
+            Delaware,
+            Florida,
+            Georgia,
+            Guam,
+            Hawaii,
+            Idaho,
+            Illinois,
+            Indiana,
+            Iowa,
+            Kansas,
+            Kentucky,
+            Louisiana,
+            Maine,
+            Maryland,
+            Massachusetts,
+            Michigan,
+            Minnesota,
+            Mississippi,
+            Missouri,
+            Montana,
+            Nebraska,
+            Nevada,
+            New_Hampshire,            
+            New_Jersey,
+            New_Mexico,
+            New_York,            
+            North_Carolina,
+            North_Dakota,
+            Ohio,
+            Oklahoma,
+            Oregon,            
+            Pensilvania,
+            Puerto_Rico,
+            Rhode_Island,
+            South_Carolina,
+            South_Dakota,            
+            Tennessee,            
+            Texas,
+            Tribal,            
+            US_VirginIslands,            
+            Utah,
+            Vermont,
+            Virginia,
+            Washington,
+            WashingtoDC,
+            West_Virginia,
+            Wisconsin,
+            Wyoming,           
+        }
+
+        /// <summary>
+        /// Field Label 
+        /// </summary>
+
+        public const string FieldLabel_License_Number = "License Number";
+        public const string FieldLabel_ID_Number = "ID Number";
+        public const string FieldLabel_Full_Name = "Full Name";
+        public const string FieldLabel_First_Name = "First Name";
+        public const string FieldLabel_Middle_Name = "Middle Name";
+        public const string FieldLabel_Last_Name = "Last Name";
+        public const string FieldLabel_Last_Name2 = "Last Name 2";
+        public const string FieldLabel_Suffix_Name = "Suffix Name";
+        public const string FieldLabel_DOB = "Date Of Birth";
+        public const string FieldLabel_IssueDate = "Issue Date";
+        public const string FieldLabel_ExpireDate = "Expire Date";
+        public const string FieldLabel_Address = "Address";
+        public const string FieldLabel_City = "City";
+        public const string FieldLabel_State = "State";
+        public const string FieldLabel_Zip = "Zip";
+        public const string FieldLabel_Sex = "Sex";
+        public const string FieldLabel_POB = "Place Of Birth";
+        public const string FieldLabel_POB2 = "Place Of Birth 2";
+        public const string FieldLabel_Restrictions = "Restrictions";
+        public const string FieldLabel_BloodType = "Blood Type";
+        public const string FieldLabel_Place_Of_Voting = "Place Of Voting";
+        public const string FieldLabel_Nationality = "Nationality";
+        public const string FieldLabel_Status = "Status";
+        public const string FieldLabel_Status1 = "Status 1";
+        public const string FieldLabel_Status2 = "Status 2";
+        public const string FieldLabel_Type = "Type";
+        public const string FieldLabel_CardType = "Card Type";
+        public const string FieldLabel_DOC_Number = "Document Number";
+        public const string FieldLabel_Hair = "Hair";
+        public const string FieldLabel_Eyes = "Eyes";
+        public const string FieldLabel_Height = "Height";
+        public const string FieldLabel_Weight = "Weight";
+        public const string FieldLabel_Class = "Class";
+        public const string FieldLabel_Endorsement = "Endorsement";
+        public const string FieldLabel_Limitations = "Limitations";
+        public const string FieldLabel_Issuing_Authority = "Issuing Authority";
+        public const string FieldLabel_Category = "Category";
+        public const string FieldLabel_Donor = "Donor";
+        public const string FieldLabel_Age21 = "AGE 21 IN";
+        public const string FieldLabel_Age18 = "AGE 18 IN";
+
+  
+        public enum eDocumentCountry
+        {
+            NotFound = -1,
+            Afghanistan,
+            Albania,
+            Algeria,
+            Andorra,
+            Angola,
+            Antigua_and_Barbuda,
+            Argentina,
+            Armenia,
+            Austria,
+            Azerbaijan,
+            Bahrain,
+            Bangladesh,
+            Barbados,
+            Belarus,
+            Belgium,
+            Belize,
+            Benin,
+            Bhutan,
+            Bolivia,
+            Bosnia_and_Herzegovina,
+            Botswana,
+            Brazil,
+            Brunei,
+            Bulgaria,
+            Burkina_Faso,
+            Burundi,
+            Cabo_Verde,
+            Cambodia,
+            Cameroon,
+            Canada,
+            Central_African_Republic,
+            Chad,
+            Channel_Islands,
+            Chile,
+            China,
+            Colombia,
+            Comoros,
+            Congo,            
+            Costa_Rica,
+            Cote_dIvoire,
+            Croatia,
+            Cuba,
+            Cyprus,
+            Czech_Republic,
+            Denmark,
+            Djibouti,
+            Dominica,
+            Dominican_Republic,
+            DR_Congo,            
+            Ecuador,
+            Egypt,
+            El_Salvador,
+            Equatorial_Guinea,
+            Eritrea,
+            Estonia,
+            Eswatini,
+            Ethiopia,
+            Faeroe_Islands,  
+            Finland,
+            France,
+            French_Guiana,
+            Gabon,
+            Gambia,            
+            Georgia,
+            Germany,            
+            Ghana,
+            Gibraltar,
+            Greece,
+            Grenada,
+            Guatemala,
+            Guinea,
+            Guinea_Bissau,
+            Guyana,
+            Haiti,
+            Holy_See,
+            Honduras,
+            Hong_Kong,            
+            Hungary,
+            Iceland,
+            India,
+            Indonesia,
+            Iran,
+            Iraq,
+            Ireland,
+            Isle_of_Man,
+            Israel,
+            Italy,
+            Jamaica,            
+            Japan,
+            Jordan,
+            Kazakhstan,
+            Kenya,
+            Kuwait,
+            Kyrgyzstan,
+            Laos,
+            Latvia,
+            Lebanon,
+            Lesotho,
+            Liberia,
+            Libya,
+            Liechtenstein,
+            Lithuania,
+            Luxembourg,
+            Macao,
+            Madagascar,
+            Malawi,
+            Malaysia,
+            Maldives,
+            Mali,
+            Malta,
+            Mauritania,
+            Mauritius,
+            Mayotte,
+            Mexico,
+            Moldova,
+            Monaco,
+            Mongolia,
+            Montenegro,
+            Morocco,
+            Mozambique,
+            Myanmar,
+            Namibia,
+            Nepal,
+            Netherlands,
+            Nicaragua,
+            Niger,
+            Nigeria,
+            North_Korea,
+            North_Macedonia,
+            Norway,
+            Oman,
+            Pakistan,
+            Panama,
+            Paraguay,
+            Peru,
+            Philippines,
+            Poland,
+            Portugal,
+            Qatar,
+            Reunion,            
+            Romania,
+            Russia,
+            Rwanda,
+            Saint_Helena,
+            Saint_Kitts_and_Nevis,
+            Saint_Lucia,
+            Saint_Vincent_and_the_Grenadines,
+            San_Marino,
+            Sao_Tome_and_Principe,
+            Saudi_Arabia,
+            Senegal,
+            Serbia,          
+            Seychelles,
+            Sierra_Leone,
+            Singapore,
+            Slovakia,
+            Slovenia,
+            Somalia,
+            South_Africa,
+            South_Korea,
+            South_Sudan,
+            Spain,
+            Sri_Lanka,
+            State_of_Palestine,
+            Sudan,
+            Suriname,
+            Sweden,
+            Switzerland,
+            Syria,
+            Taiwan,
+            Tajikistan,
+            Tanzania,
+            Thailand,
+            The_Bahamas,
+            Timor_Leste,
+            Togo,           
+            Trinidad_and_Tobago,
+            Tunisia,
+            Turkey,
+            Turkmenistan,
+            Uganda,
+            Ukraine,
+            United_Arab_Emirates,
+            United_Kingdom,
+            United_States,
+            Uruguay,
+            Uzbekistan,            
+            Venezuela,
+            Vietnam,
+            Western_Sahara,
+            Yemen,
+            Zambia
+        }
+        #region Data Members
+
+        private ScanDeviceLib mScanDevice;
+
+        private OCR.COCRLib mCOCRLib;
+
+        private int mRegion;
+
+        private int mCountry;
+
+        private int mState;
+
+        private int mDocumentType;
+        #endregion
+
+        #region Constructor & Destructor
+
+        public CDocumentLib(ScanDeviceLib hwnd)
+        {
+            mScanDevice = hwnd;
+            mCOCRLib= new OCR.COCRLib(mScanDevice);
+        }
+        #endregion
+
+
+        public void RotateImage(string imagePath, float angle)
+        {
+            using (Bitmap originalImage = new Bitmap(imagePath))
+            {
+                RectangleF rotatedBounds = CalculateRotatedBounds(originalImage, angle);
+                using (Bitmap rotatedImage = new Bitmap((int)rotatedBounds.Width, (int)rotatedBounds.Height))
+                {
+                    rotatedImage.SetResolution(originalImage.HorizontalResolution, originalImage.VerticalResolution);
+                    using (Graphics g = Graphics.FromImage(rotatedImage))
+                    {
+                        g.TranslateTransform(rotatedImage.Width / 2, rotatedImage.Height / 2);
+                        g.RotateTransform(angle);
+                        g.TranslateTransform(-originalImage.Width / 2f, -originalImage.Height / 2f);
+                        g.DrawImage(originalImage, new PointF(0, 0));
+                    }
+                    originalImage.Dispose();
+                    rotatedImage.Save(imagePath);
+                }
+            }
+        }
+        private RectangleF CalculateRotatedBounds(Bitmap image, float angle)
+        {
+            Matrix rotationMatrix = new Matrix();
+            rotationMatrix.Rotate(angle);
+
+            GraphicsPath path = new GraphicsPath();
+            path.AddRectangle(new RectangleF(0, 0, image.Width, image.Height));
+            path.Transform(rotationMatrix);
+            return path.GetBounds();
+        }
+        private bool DetectAngle(string strImage, ref OCR.COCRLib.SOCRField[] OCRRawDataFields, ref int nAngle)
+        {
+            int nTextCounter = 0;
+            int nWrongTextCounter = 0;
+
+            OCRRawDataFields = mCOCRLib.GetRawDataFields(strImage);
+
+            foreach (var field in OCRRawDataFields)
+            {
+                if (field.Aoi.Width < field.Aoi.Height)
+                {
+                    nWrongTextCounter++;
+                }
+
+                if (field.Text.Length >= 5)
+                {
+                    nTextCounter++;
+                }
+            }
+            if (nTextCounter > 8 && nWrongTextCounter < 5)
+            {
+                return true;
+            }
+            else
+            {
+                nAngle = nAngle + 90;
+                if (nAngle < 360)
+                {
+                    RotateImage(strImage, nAngle);
+                    return DetectAngle(strImage, ref OCRRawDataFields, ref nAngle);
+                }
+
+                return false;
+            }
+        }
+
+        private int AutoDetectDocumentType(string strImage, ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields, ref int nAngle)
+        {
+            int nRetVal = 0;
+
+            nAngle = 0;
+            sDocumentInfo = new SDocumentInfo();
+            sDocumentInfo.DocumentRegion = eDocumentRegion.NotFound;
+            sDocumentInfo.DocumentCountry = eDocumentCountry.NotFound;
+            sDocumentInfo.DocumentState = eDocumentState.NotFound;
+            sDocumentInfo.DocumentType = eDocumentType.NotFound;
+            sDocumentInfo.DocumentSubType = "";
+
+            mScanDevice.WriteToLog("CDocumentLib:AutoDetectDocumentType Starts");
+
+            // Detect Text Angle
+            if (DetectAngle(strImage, ref OCRRawDataFields, ref nAngle) == false)
+            {
+                return nRetVal;
+            }
+
+
+            if (OCRRawDataFields != null && OCRRawDataFields.Length > 0)
+            {
+
+                //Detect State 
+                DetectState(ref sDocumentInfo, ref OCRRawDataFields);
+
+                //try to detect Ecuador
+                //1- First Try to detect Country by scanning all text fields
+                if (sDocumentInfo.DocumentState == eDocumentState.NotFound)
+                {
+                    foreach (var field in OCRRawDataFields)
+                    {
+                        //Ecuador
+                        if (field.Text.Contains("ECUADOR"))
+                        {
+                            sDocumentInfo.DocumentRegion = eDocumentRegion.South_America;
+                            sDocumentInfo.DocumentCountry = eDocumentCountry.Ecuador;
+                            sDocumentInfo.DocumentState = eDocumentState.None;
+                            nRetVal = 1;
+                            break;
+                        }
+                    }
+                }
+                else
+                {
+                    nRetVal = 1;
+                }
+
+
+
+
+                // try to detect doc type and subtype
+                if (sDocumentInfo.DocumentRegion != eDocumentRegion.NotFound &&
+                    sDocumentInfo.DocumentCountry != eDocumentCountry.NotFound)
+                {
+
+                    foreach (SOCRField field in OCRRawDataFields)
+                    {
+                        switch (sDocumentInfo.DocumentRegion)
+                        {
+                            case eDocumentRegion.USA:
+                                {
+                                    if (sDocumentInfo.DocumentState == eDocumentState.California)
+                                    {
+                                        if (field.Text == "IDENTIFICATION"
+                                            || field.Text.Contains("IDENT")
+                                          )
+                                        {
+                                            sDocumentInfo.DocumentType = eDocumentType.ID;
+                                        }
+                                        else if (field.Text.Contains("DRIVE") || field.Text.Contains("LICEN"))
+                                        {
+                                            sDocumentInfo.DocumentType = eDocumentType.DL;
+                                            foreach (var field2 in OCRRawDataFields)
+                                            {
+                                                if (field2.Text.Contains("AGE") && (field2.Text.Contains("18") || field2.Text.Contains("21")))
+                                                {
+                                                    sDocumentInfo.DocumentType = eDocumentType.Minor_DL;
+                                                    break;
+                                                }
+                                            }
+                                        }
+
+
+                                    }
+
+                                }
+                                break;
+
+                            case eDocumentRegion.Canada:
+                                {
+
+                                    break;
+                                }
+                            case eDocumentRegion.South_America:
+                                {
+                                    if (sDocumentInfo.DocumentCountry == eDocumentCountry.Ecuador)
+                                    {
+                                        if (field.Text == "ECUADOR" || (field.Text.Contains("Dri") && field.Text.Contains("Lice")))
+                                        {
+
+                                            foreach (var field2 in OCRRawDataFields)
+                                            {
+                                                if (field2.Text.Contains("APELLID") || field2.Text.Contains("NOMBRE"))
+                                                {
+                                                    sDocumentInfo.DocumentType = eDocumentType.DL;
+                                                    sDocumentInfo.DocumentSubType = "NewDL";
+                                                    break;
+                                                }
+                                            }
+
+                                            if (sDocumentInfo.DocumentSubType == "")
+                                            {
+                                                sDocumentInfo.DocumentType = eDocumentType.DL;
+                                                sDocumentInfo.DocumentSubType = "OldDL";
+                                            }
+
+                                        }
+                                        else if (field.Text.Contains("IDENTIFICACION") || field.Text.Contains("IDENT"))
+                                        {
+                                            if (field.Text.Contains("DIREC") || (field.Text.Contains("REGIST") && field.Text.Contains("CIVIL")))
+                                            {
+                                                sDocumentInfo.DocumentType = eDocumentType.ID;
+                                                sDocumentInfo.DocumentSubType = "NewID";
+                                            }
+                                            else
+                                            {
+                                                sDocumentInfo.DocumentType = eDocumentType.ID;
+                                                sDocumentInfo.DocumentSubType = "OldID";
+                                            }
+
+                                        }
+
+                                    }
+
+                                    break;
+                                }
+
+                            case eDocumentRegion.Europe:
+                                {
+
+                                    break;
+                                }
+                            case eDocumentRegion.Australia:
+                                {
+
+                                    break;
+                                }
+                            case eDocumentRegion.Asia:
+                                {
+
+                                    break;
+                                }
+                            case eDocumentRegion.Africa:
+                                {
+
+                                    break;
+                                }
+
+                        }
+
+
+                        if (sDocumentInfo.DocumentType != eDocumentType.NotFound) break;
+                    }
+
+                }
+
+            }
+            mScanDevice.WriteToLog("CDocumentLib:AutoDetectDocumentType Ends retVal = " + nRetVal);
+
+            return nRetVal;
+
+        }
+        void convertStateToID(string strState, ref eDocumentState eState)
+        {
+            switch (strState)
+            {
+                case "Alabama":
+                    eState = eDocumentState.Alabama;
+                    break;
+                case "American Samoa":
+                    eState = eDocumentState.American_Samoa;
+                    break;
+                case "Alaska":
+                    eState = eDocumentState.Alaska;
+                    break;
+                case "Arizona":
+                    eState = eDocumentState.Arizona;
+                    break;
+                case "Arkansas":
+                    eState = eDocumentState.Arkansas;
+                    break;
+                case "California":
+                    eState = eDocumentState.California;
+                    break;
+                case "Colorado":
+                    eState = eDocumentState.Colorado;
+                    break;
+                case "Connecticut":
+                    eState = eDocumentState.Connecticut;
+                    break;
+                case "Delaware":
+                    eState = eDocumentState.Delaware;
+                    break;
+                case "Florida":
+                    eState = eDocumentState.Florida;
+                    break;
+                case "Georgia":
+                    eState = eDocumentState.Georgia;
+                    break;
+                case "Guam":
+                    eState = eDocumentState.Guam;
+                    break;
+                case "Hawaii":
+                    eState = eDocumentState.Hawaii;
+                    break;
+                case "Idaho":
+                    eState = eDocumentState.Idaho;
+                    break;
+                case "Illinois":
+                    eState = eDocumentState.Illinois;
+                    break;
+                case "Indiana":
+                    eState = eDocumentState.Indiana;
+                    break;
+                case "Iowa":
+                    eState = eDocumentState.Iowa;
+                    break;
+                case "Kansas":
+                    eState = eDocumentState.Kansas;
+                    break;
+                case "Kentucky":
+                    eState = eDocumentState.Kentucky;
+                    break;
+                case "Louisiana":
+                    eState = eDocumentState.Louisiana;
+                    break;
+                case "Maine":
+                    eState = eDocumentState.Maine;
+                    break;
+                case "MaryLand":
+                    eState = eDocumentState.Maryland;
+                    break;
+                case "Massachusetts":
+                    eState = eDocumentState.Massachusetts;
+                    break;
+                case "Michigan":
+                    eState = eDocumentState.Michigan;
+                    break;
+                case "Minnesota":
+                    eState = eDocumentState.Minnesota;
+                    break;
+                case "Mississippi":
+                    eState = eDocumentState.Mississippi;
+                    break;
+                case "Missouri":
+                    eState = eDocumentState.Missouri;
+                    break;
+                case "Montana":
+                    eState = eDocumentState.Montana;
+                    break;
+                case "Nebraska":
+                    eState = eDocumentState.Nebraska;
+                    break;
+                case "Nevada":
+                    eState = eDocumentState.Nevada;
+                    break;
+                case "New Hampshire":
+                    eState = eDocumentState.New_Hampshire;
+                    break;
+                case "New Jersey":
+                    eState = eDocumentState.New_Jersey;
+                    break;
+                case "New Mexico":
+                    eState = eDocumentState.New_Mexico;
+                    break;
+                case "New York":
+                    eState = eDocumentState.New_York;
+                    break;
+                case "North Carolina":
+                    eState = eDocumentState.North_Carolina;
+                    break;
+                case "North Dakota":
+                    eState = eDocumentState.North_Dakota;
+                    break;
+                case "Ohio":
+                    eState = eDocumentState.Ohio;
+                    break;
+                case "Oklahoma":
+                    eState = eDocumentState.Oklahoma;
+                    break;
+                case "Oregon":
+                    eState = eDocumentState.Oregon;
+                    break;
+                case "Pensilvania":
+                    eState = eDocumentState.Pensilvania;
+                    break;
+                case "Puerto Rico":
+                    eState = eDocumentState.Puerto_Rico;
+                    break;
+                case "Rhode Island":
+                    eState = eDocumentState.Rhode_Island;
+                    break;
+                case "South Carolina":
+                    eState = eDocumentState.South_Carolina;
+                    break;
+                case "South Dakota":
+                    eState = eDocumentState.South_Dakota;
+                    break;
+                case "Tennessee":
+                    eState = eDocumentState.Tennessee;
+                    break;
+                case "Texas":
+                    eState = eDocumentState.Texas;
+                    break;
+                case "Tribal":
+                    eState = eDocumentState.Tribal;
+                    break;
+                case "U.S. VirginIslands":
+                    eState = eDocumentState.US_VirginIslands;
+                    break;
+                case "Utah":
+                    eState = eDocumentState.Utah;
+                    break;
+                case "Vermont":
+                    eState = eDocumentState.Vermont;
+                    break;
+                case "Virginia":
+                    eState = eDocumentState.Virginia;
+                    break;
+                case "Washington":
+                    eState = eDocumentState.Washington;
+                    break;
+                case "Washington D.C.":
+                    eState = eDocumentState.WashingtoDC;
+                    break;
+                case "West Virginia":
+                    eState = eDocumentState.West_Virginia;
+                    break;
+                case "Wisconsin":
+                    eState = eDocumentState.Wisconsin;
+                    break;
+                case "Wyoming":
+                    eState = eDocumentState.Wyoming;
+                    break;
+            }
+
+        }
+        private void DetectState(ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields)
+        {
+
+            List<string> states = new List<string>();
+            bool bFound = false;
+
+            states.Add("Alabama");
+            states.Add("Alaska");
+            states.Add("American Samoa");
+            states.Add("Arizona");
+            states.Add("Arkansas");
+            states.Add("Armed");
+            states.Add("California");
+            states.Add("Colorado");
+            states.Add("Connecticut");
+            states.Add("Delaware");
+            states.Add("Florida");
+            states.Add("Georgia");
+            states.Add("Guam");
+            states.Add("Hawaii");
+            states.Add("Idaho");
+            states.Add("Illinois");
+            states.Add("Indiana");
+            states.Add("Iowa");
+            states.Add("Kansas");
+            states.Add("Kentucky");
+            states.Add("Louisiana");
+            states.Add("Maine");
+            states.Add("MaryLand");
+            states.Add("Massachusetts");
+            states.Add("Michigan");
+            states.Add("Minnesota");
+            states.Add("Mississippi");
+            states.Add("Missouri");
+            states.Add("Montana");
+            states.Add("Nebraska");
+            states.Add("Nevada");
+            states.Add("New Hampshire");
+            states.Add("New Jersey");
+            states.Add("New Mexico");
+            states.Add("New York");
+            states.Add("North Carolina");
+            states.Add("North Dakota");
+            states.Add("NYPD");
+            states.Add("Ohio");
+            states.Add("Oklahoma");
+            states.Add("Oregon");
+            states.Add("Passport Card");
+            states.Add("Pensilvania");
+            states.Add("Puerto Rico");
+            states.Add("Rhode Island");
+            states.Add("South Carolina");
+            states.Add("South Dakota");
+            states.Add("Tennessee");
+            states.Add("Texas");
+            states.Add("Tribal");
+            states.Add("U.S. VirginIslands");
+            states.Add("Utah");
+            states.Add("Vermont");
+            states.Add("Virginia");
+            states.Add("Washington D.C.");
+            states.Add("Washington");
+            states.Add("West Virginia");
+            states.Add("Wisconsin");
+            states.Add("Wyoming");
+
+            SBestMatch bMatch;
+            bMatch = new SBestMatch();
+
+            foreach (var field in OCRRawDataFields)
+            {
+
+                for (int i = 0; i < states.Count; i++)
+                {
+                    if (field.Text.Length < 2) continue;
+
+                    if (states[i].ToUpper() == field.Text.ToUpper())
+                    {
+                        sDocumentInfo.DocumentRegion = eDocumentRegion.USA;
+                        sDocumentInfo.DocumentCountry = eDocumentCountry.United_States;
+                        convertStateToID(states[i], ref sDocumentInfo.DocumentState);
+                        bFound = true;
+                        break;
+                    }
+                    else
+                    {
+                        double temp = CalculateSimilarityPercentage2(new string(states[i].ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()), new string(field.Text.ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()));
+
+                        if (bMatch.MatchPrecentage < temp)
+                        {
+                            bMatch.MatchPrecentage = temp;
+                            bMatch.Value = states[i];
+                            continue;
+                        }
+                        if(new string(field.Text.ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()).Contains("YORKSTATE"))
+                        {
+                            bMatch.MatchPrecentage= 0;
+                            sDocumentInfo.DocumentRegion = eDocumentRegion.USA;
+                            sDocumentInfo.DocumentCountry = eDocumentCountry.United_States;
+                            sDocumentInfo.DocumentState = eDocumentState.New_York;
+                            bFound = true;
+                            break;    
+                           
+
+                        }
+
+                    }
+                }
+                if (bFound)
+                {
+                    break;
+                }
+
+            }
+
+            if (bMatch.MatchPrecentage >= 80.0d && bFound == false)
+            {
+                sDocumentInfo.DocumentRegion = eDocumentRegion.USA;
+                sDocumentInfo.DocumentCountry = eDocumentCountry.United_States;
+                convertStateToID(bMatch.Value, ref sDocumentInfo.DocumentState);
+            }
+
+        }
+        public static double CalculateSimilarityPercentage2(string string1, string string2)
+        {
+            double similarity = JaroWinklerDistance(string1, string2);
+            return (double)similarity * 100.00d;
+        }
+
+
+        private static double JaroWinklerDistance(string string1, string string2)
+        {
+            int matches = 0;
+            int transpositions = 0;
+            int comparisonRange = Math.Max(string1.Length, string2.Length) / 2 - 1;
+            comparisonRange = Math.Max(0, comparisonRange);
+
+            // Determine matches
+            bool[] string1Matches = new bool[string1.Length];
+            bool[] string2Matches = new bool[string2.Length];
+
+            for (int i = 0; i < string1.Length; i++)
+            {
+                int start = Math.Max(0, i - comparisonRange);
+                int end = Math.Min(i + comparisonRange + 1, string2.Length);
+
+                for (int j = start; j < end; j++)
+                {
+                    if (!string2Matches[j] && string1[i] == string2[j])
+                    {
+                        matches++;
+                        string1Matches[i] = true;
+                        string2Matches[j] = true;
+                        break;
+                    }
+                }
+            }
+
+            if (matches == 0)
+            {
+                return 0;
+            }
+
+            // Determine transpositions
+            int k = 0;
+            for (int i = 0; i < string1.Length; i++)
+            {
+                if (string1Matches[i])
+                {
+                    while (!string2Matches[k])
+                    {
+                        k++;
+                    }
+
+                    if (string1[i] != string2[k])
+                    {
+                        transpositions++;
+                    }
+
+                    k++;
+                }
+            }
+
+            return ((double)matches / string1.Length +
+                   (double)matches / string2.Length +
+                   (double)(matches - transpositions / 2.0) / matches) / 3.0;
+        }
+        public int ProcessDocument(string strImage, ref SDocumentInfo sDocumentInfo, ref int nAngle)
+        {
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument Starts");
+
+            int nRetVal = 0;
+            OCR.COCRLib.SOCRField[] OCRRawDataFields = null;
+
+            nRetVal = AutoDetectDocumentType(strImage, ref sDocumentInfo, ref OCRRawDataFields, ref nAngle);
+
+            if (nRetVal == 1)
+            {
+                switch (sDocumentInfo.DocumentRegion)
+                {
+                    case eDocumentRegion.USA:
+                        {
+                            nRetVal = ProcessDocument_USA(strImage, ref sDocumentInfo, ref OCRRawDataFields);
+                            break;
+                        }
+
+                    case eDocumentRegion.Canada:
+                        {
+
+                            break;
+                        }
+                    case eDocumentRegion.South_America:
+                        {
+                            nRetVal = ProcessDocument_South_America(strImage, ref sDocumentInfo, ref OCRRawDataFields);
+                            break;
+                        }
+
+                    case eDocumentRegion.Europe:
+                        {
+
+                            break;
+                        }
+                    case eDocumentRegion.Australia:
+                        {
+
+                            break;
+                        }
+                    case eDocumentRegion.Asia:
+                        {
+
+                            break;
+                        }
+                    case eDocumentRegion.Africa:
+                        {
+
+                            break;
+                        }
+                    case eDocumentRegion.GGeneral_Documents:
+                        {
+
+                            break;
+                        }
+                        
+                }
+            }
+            else
+            {
+                ResetDocumentInfo(ref sDocumentInfo);
+            }
+
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument Ends retVal = " + nRetVal);
+
+            return nRetVal;
+        }
+
+        private int ProcessDocument_South_America(string strImage, ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields)
+        {
+
+            int nRetVal = 0;
+
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_South_America Starts");
+
+            switch (sDocumentInfo.DocumentCountry)
+            {
+
+                case eDocumentCountry.Ecuador:
+                    {
+                        nRetVal = ProcessDocument_Ecuador(strImage, ref sDocumentInfo, ref OCRRawDataFields);
+                        break;
+                    }
+
+            }
+
+
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_South_America Ends retVal = " + nRetVal);
+
+            return nRetVal;
+        }
+
+
+        private int ProcessDocument_USA(string strImage, ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields)
+        {
+            int nRetVal = 0;
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_USA Starts");
+
+
+            switch (sDocumentInfo.DocumentState)
+            {
+                case eDocumentState.California:
+                    {
+                        nRetVal = ProcessDocument_California(strImage, ref sDocumentInfo, ref OCRRawDataFields);
+                        break;
+                    }
+
+
+            }
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_USA Ends retVal = " + nRetVal);
+            return nRetVal;
+
+
+        }
+
+        private Bitmap GetImage(string strImage, int x, int y, int w, int h)
+        {
+            Bitmap retval;
+
+            try
+            {
+                mScanDevice.WriteToLog("CDocumentLib:GetImage Starts");
+
+                System.Drawing.Bitmap BitmapImage = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(strImage));
+                Bitmap clone = BitmapImage.Clone(new System.Drawing.Rectangle(x, y, w, h), BitmapImage.PixelFormat);
+
+                mScanDevice.WriteToLog("CDocumentLib:GetImage Ends");
+
+                BitmapImage.Dispose();
+                retval = clone;
+
+            }
+            catch (Exception ex)
+            {
+                mScanDevice.WriteToLog("CDocumentLib:GetImage: " + ex.Message, ScanDeviceLib.eLogType.Error);
+                retval = null;
+
+            }
+
+            return retval;
+        }
+
+        public RectangleF ScaleInnerRectangle(SizeF originalSize, RectangleF originalRect, SizeF newSize)
+        {
+            float scaleX = (float)newSize.Width / (float)originalSize.Width;
+            float scaleY = (float)newSize.Height / (float)originalSize.Height;
+
+            float scaledX = (int)(originalRect.X * scaleX);
+            int scaledY = (int)(originalRect.Y * scaleY);
+            int scaledWidth = (int)(originalRect.Width * scaleX);
+            int scaledHeight = (int)(originalRect.Height * scaleY);
+
+            return new RectangleF(scaledX, scaledY, scaledWidth, scaledHeight);
+        }
+
+        private int ProcessDocument_California(string strImage, ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields)
+        {
+
+            int nRetVal = 0;
+            bool bCardType = false;
+            bool bLicNumb = false;
+            bool bClass = false;
+            bool bExpDate = false;
+            bool bEndorsment = false;
+            bool bLastName = false;
+            bool bFirstName = false;
+            bool bAddress = false;
+            bool bCity = false;
+            bool bDOB = false;
+            bool bRest = false;
+            bool bSex = false;
+            bool bAddress2 = false;
+            bool bDonor = false;
+            bool bHair = false;
+            bool bEyes = false;
+            bool bHeigth = false;
+            bool bWeight = false;
+            bool bLimit = false;
+            bool bIssuDate = false;
+            bool bAge21 = false;
+            bool bAge18 = false;
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_California Starts");
+
+            sDocumentInfo.Fields = new List<SOCRField>();
+            try
+            {
+
+                System.Drawing.Bitmap BitmapImage = new System.Drawing.Bitmap(strImage);
+
+                if (sDocumentInfo.DocumentType == eDocumentType.Minor_DL)
+                {
+                    var bb = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(40, 150, 300, 400), BitmapImage.Size);
+                    sDocumentInfo.FaceImage = GetImage(strImage, (int)bb.X, (int)bb.Y, (int)bb.Width, (int)bb.Height);
+
+                    var ss = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(35, 555, 310, 60), BitmapImage.Size);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)ss.X, (int)ss.Y, (int)ss.Width, (int)ss.Height);
+                }
+
+                else
+                {
+
+                    var bb = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(130, 280, 677, 900), BitmapImage.Size);
+                    sDocumentInfo.FaceImage = GetImage(strImage, (int)bb.X, (int)bb.Y, (int)bb.Width, (int)bb.Height);
+
+                    var ss = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(70, 1180, 850, 190), BitmapImage.Size);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)ss.X, (int)ss.Y, (int)ss.Width, (int)ss.Height);
+                }
+
+                BitmapImage.Dispose();
+
+
+                if (sDocumentInfo.DocumentType == eDocumentType.DL)
+                {
+                    OCRRawDataFields = mCOCRLib.GetRawDataFields(strImage,130);
+                }
+                else if (sDocumentInfo.DocumentType == eDocumentType.ID)
+                {
+                    OCRRawDataFields = mCOCRLib.GetRawDataFields(strImage,90);
+                }
+                foreach (OCR.COCRLib.SOCRField field in OCRRawDataFields)
+                {
+                    OCR.COCRLib.SOCRField me = new OCR.COCRLib.SOCRField();
+                    string strMarcar = field.Text;
+                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                    if (strMarcar == string.Empty)
+                    {
+                        continue;
+                    }
+                    strMarcar = strMarcar.ToUpper();
+
+                    if (bCardType == false)
+                    {
+                        if (strMarcar.Contains("DRIVER") || strMarcar.Contains("LICE") || strMarcar.Contains("COMMERCIA"))
+                        {
+                            if (strMarcar.Contains("COMMERCIA"))
+                            {
+                                me.Text = "COMMERCIAL DRIVER LICENSE";
+                            }
+                            else
+                            {
+                                me.Text = "DRIVER LICENSE CARD";
+
+                            }
+
+
+                            me.Label = FieldLabel_CardType;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+                            bCardType = true;
+                            continue;
+                        }
+
+                        if (strMarcar.Contains("IDENT") || strMarcar.Contains("FICAT"))
+                        {
+
+                            me.Label = FieldLabel_CardType;
+                            me.Text = "IDENTIFICATION CARD";
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+                            bCardType = true;
+                            continue;
+
+                        }
+                        continue;
+                    }
+
+                    if (bClass == false && strMarcar.Contains("CLAS"))
+                    {
+
+                        strMarcar = strMarcar.Replace("CLASS", "");
+                        strMarcar = strMarcar.Trim();
+
+                        me.Label = FieldLabel_Class;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bClass = true;
+                        continue;
+                    }
+                    if (bLicNumb == false && strMarcar.Count(char.IsDigit) > 5)
+                    {
+                        if (sDocumentInfo.DocumentType == eDocumentType.DL)
+                        {
+                            strMarcar = strMarcar.Replace("DL", "");
+                            me.Label = FieldLabel_License_Number;
+
+                        }
+                        else
+                        {
+                            strMarcar = strMarcar.Replace("ID", "");
+                            me.Label = FieldLabel_ID_Number;
+
+                        }
+
+                        strMarcar = strMarcar.Trim();
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bLicNumb = true;
+                        continue;
+
+                    }
+
+
+                    if (bExpDate == false && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("/"))
+                    {
+                        strMarcar = strMarcar.Replace("EXP", "");
+                        strMarcar = strMarcar.Replace("EXR", "");
+                        strMarcar = strMarcar.Replace("FXP", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_ExpireDate;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bExpDate = true;
+                        continue;
+
+                    }
+
+
+                    if (bEndorsment == false && strMarcar.Contains("END"))
+                    {
+                        strMarcar = strMarcar.Replace("END", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Endorsement;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bEndorsment = true;
+                        continue;
+
+                    }
+
+                    if (bAge21 == false && strMarcar.Contains("AGE") && strMarcar.Contains("21"))
+                    {
+                        strMarcar = strMarcar.Replace(" ", string.Empty);
+                        strMarcar = strMarcar.Replace("AGE21IN", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Age21;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bAge21 = true;
+                        continue;
+
+                    }
+                    if (bAge18 == false && strMarcar.Contains("AGE") && strMarcar.Contains("18"))
+                    {
+                        strMarcar = strMarcar.Replace(" ", string.Empty);
+                        strMarcar = strMarcar.Replace("AGE18IN", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Age18;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bAge18 = true;
+                        continue;
+
+                    }
+
+
+                    if (bLastName == false && (strMarcar.StartsWith("LN") || strMarcar.StartsWith("I.N")))
+                    {
+                        if (strMarcar.StartsWith("LN"))
+                        {
+                            strMarcar = strMarcar.Replace("LN", "");
+                        }
+                        else if (strMarcar.StartsWith("I.N"))
+                        {
+                            strMarcar = strMarcar.Replace("I.N", "");
+
+                        }
+
+                        strMarcar = strMarcar.Trim();
+
+                        me.Label = FieldLabel_Last_Name;
+                        me.Text = strMarcar;
+
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bLastName = true;
+                        continue;
+
+                    }
+
+                    if (bFirstName == false && strMarcar.Contains("FN"))
+                    {
+                        strMarcar = strMarcar.Replace("FN", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_First_Name;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bFirstName = true;
+                        continue;
+
+                    }
+
+                    if (bAddress == false && bFirstName == true && strMarcar.Count(char.IsDigit) > 2)
+                    {
+
+
+                        me.Label = FieldLabel_Address;
+                        me.Text = strMarcar;
+
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bAddress = true;
+                        continue;
+
+                    }
+                    if (bCity == false && bAddress == true && strMarcar.Count(char.IsDigit) > 4)
+                    {
+
+                        me.Label = FieldLabel_City;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bCity = true;
+                        continue;
+
+                    }
+                    if ((bDOB == false && strMarcar.Contains("DOB")) || strMarcar.Contains("POB"))
+                    {
+                        strMarcar = strMarcar.Replace("DOB", "");
+                        strMarcar = strMarcar.Replace("POB", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_DOB;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bDOB = true;
+                        continue;
+
+                    }
+
+
+                    if (bRest == false && strMarcar.Contains("RSTR"))
+                    {
+
+                        strMarcar = mCOCRLib.ExtractTextFromGliph(strImage,"RSTR", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strMarcar = strMarcar.Replace("RSTR", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Restrictions;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bRest = true;
+                        continue;
+
+                    }
+
+
+                    if (bDonor == false && strMarcar.Contains("DONO"))
+                    {
+
+                        me.Label = FieldLabel_Donor;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bDonor = true;
+                        continue;
+
+                    }
+
+                    if (bSex == false && strMarcar.Contains("SEX"))
+                    {
+
+                        strMarcar = mCOCRLib.ExtractTextFromGliph(strImage,FieldLabel_Sex, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strMarcar = strMarcar.Replace("SEX", "");
+                        strMarcar = strMarcar.Trim();
+                        if (strMarcar.Contains("M"))
+                        {
+                            strMarcar = "M";
+                        }
+                        else if (strMarcar.Contains("F"))
+                        {
+                            strMarcar = "F";
+                        }
+                        me.Label = FieldLabel_Sex;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bSex = true;
+                        continue;
+
+                    }
+
+
+                    if (bHair == false && strMarcar.Contains("HAIR"))
+                    {
+
+                        strMarcar = strMarcar.Replace("HAIR", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Hair;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bHair = true;
+                        continue;
+
+                    }
+                    if (bEyes == false && strMarcar.Contains("EYES"))
+                    {
+
+                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage,"EYES", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strMarcar = strMarcar.Replace("EYES", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Eyes;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bEyes = true;
+                        continue;
+
+                    }
+                    if (bHeigth == false && strMarcar.Contains("HGT"))
+                    {
+
+                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage, FieldLabel_Height, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strMarcar = strMarcar.Replace("HGT", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Height;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bHeigth = true;
+                        continue;
+
+                    }
+                    if (bWeight == false && strMarcar.Contains("LBS"))
+                    {
+
+                        strMarcar = strMarcar.Replace("WGT", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Weight;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bWeight = true;
+                        continue;
+
+                    }
+
+                    if (bLimit == false && strMarcar.Contains("DD"))
+                    {
+
+                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage, "DD", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 100);
+                        strMarcar = strMarcar.Replace("DD", "");
+                        strMarcar = strMarcar.Trim();
+                        me.Label = FieldLabel_Limitations;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bLimit = true;
+                        continue;
+
+                    }
+
+                    if (bIssuDate == false && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("/"))
+                    {
+                        me.Label = FieldLabel_IssueDate;
+                        me.Text = strMarcar;
+                        me.Score = field.Score;
+                        me.Aoi = field.Aoi;
+                        me.FieldSource = field.FieldSource;
+
+                        sDocumentInfo.Fields.Add(me);
+                        bIssuDate = true;
+                        continue;
+
+                    }
+
+
+
+
+
+                }
+
+
+
+            }
+            catch (Exception)
+            {
+
+
+            }
+
+
+
+            if (sDocumentInfo.Fields.Count > 0) nRetVal = 1;
+
+
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_California Ends retVal = " + nRetVal);
+
+            return nRetVal;
+
+        }
+
+        private int ProcessDocument_Ecuador(string strImage, ref SDocumentInfo sDocumentInfo, ref OCR.COCRLib.SOCRField[] OCRRawDataFields)
+        {
+            int nRetVal = 0;
+            int nIndex = 0;
+            string strNext = "";
+            bool bFound = false;
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_Ecuador Starts");
+
+            sDocumentInfo.Fields = new List<SOCRField>();
+
+            if (sDocumentInfo.DocumentCountry == eDocumentCountry.Ecuador)
+            {
+
+                if (sDocumentInfo.DocumentType == eDocumentType.DL && sDocumentInfo.DocumentSubType == "OldDL")
+                {
+                    sDocumentInfo.FaceImage = GetImage(strImage, 50, 33, 690, 870);
+
+                    sDocumentInfo.SignatureImage = GetImage(strImage, 50, 925, 680, 335);
+
+                    SOCRField me = new SOCRField();
+                    foreach (var field in OCRRawDataFields)
+                    {
+                        me = new SOCRField();
+                        string strMarcar = field.Text;
+                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        if (strMarcar == string.Empty)
+                        {
+                            continue;
+                        }
+                        if (strNext == "" && (strMarcar.Contains("+") || strMarcar.Contains("-")))
+                        {
+                            if (strMarcar.Length < 5)
+                            {
+                                me.Label = FieldLabel_BloodType;
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                            }
+                            continue;
+                        }
+                        if (strMarcar == "ECUADOR")
+                        {
+                            strNext = "LastName";
+                            continue;
+                        }
+
+                        if (strNext == "LastName")
+                        {
+                            if ((strMarcar.Contains("1.") || strMarcar.Contains("1") || strMarcar.Contains("I.") || strMarcar.Contains("L.")) && strMarcar.Count(char.IsDigit) < 2)
+                            {
+                                strMarcar = strMarcar.Replace("I.", "");
+                                strMarcar = strMarcar.Replace("1.", "");
+                                strMarcar = strMarcar.Replace("1", "");
+
+                                me.Label = FieldLabel_Last_Name;
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                strNext = "FirstName";
+                                continue;
+                            }
+                        }
+
+                        if (strNext == "FirstName")
+                        {
+                            if (strMarcar.Contains("2.") || strMarcar.Contains("Z."))
+                            {
+                                strMarcar = strMarcar.Replace("2.", "");
+                                strMarcar = strMarcar.Replace("Z.", "");
+
+                                me.Label = FieldLabel_First_Name;
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                strNext = "DOB/POB";
+                                continue;
+                            }
+                        }
+
+                        if (strNext == "DOB/POB")
+                        {
+                            if (strMarcar.Contains("3."))
+                            {
+                                strMarcar = strMarcar.Replace("3.", "");
+                                if (strMarcar.Contains("/"))
+                                {
+                                    string[] mm = strMarcar.Split('/');
+                                    me.Label = FieldLabel_DOB;
+                                    me.Text = mm[0];
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+
+
+                                    me = new SOCRField();
+                                    me.Label = FieldLabel_POB;
+                                    me.Text = mm[1];
+
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                }
+                                else
+                                {
+
+                                    strMarcar = strMarcar.Replace("-", "");
+                                    string searchPattern = @"(?<=\d)(?=\D)";
+                                    string[] fields = Regex.Split(strMarcar, searchPattern);
+                                    if (fields.Length == 2)
+                                    {
+
+                                        me.Label = FieldLabel_DOB;
+                                        me.Text = fields[0];
+                                        me.Score = field.Score;
+                                        me.Aoi = field.Aoi;
+                                        me.FieldSource = field.FieldSource;
+
+                                        sDocumentInfo.Fields.Add(me);
+
+
+                                        me = new SOCRField();
+                                        me.Label = FieldLabel_POB;
+                                        me.Text = fields[1];
+
+                                        me.Score = field.Score;
+                                        me.Aoi = field.Aoi;
+                                        me.FieldSource = field.FieldSource;
+
+                                        sDocumentInfo.Fields.Add(me);
+                                    }
+                                    else
+                                    {
+                                        me.Label = FieldLabel_DOB;
+                                        me.Text = strMarcar;
+                                        me.Score = field.Score;
+                                        me.Aoi = field.Aoi;
+                                        me.FieldSource = field.FieldSource;
+
+                                        sDocumentInfo.Fields.Add(me);
+
+
+                                        me = new SOCRField();
+                                        me.Label = FieldLabel_POB;
+                                        me.Text = strMarcar;
+
+                                        me.Score = field.Score;
+                                        me.Aoi = field.Aoi;
+                                        me.FieldSource = field.FieldSource;
+
+                                        sDocumentInfo.Fields.Add(me);
+
+                                    }
+ 
+
+
+
+                                }
+                                strNext = "Issued";
+                                continue;
+                            }
+                        }
+
+
+
+                        if (strNext == "Issued")
+                        {
+                            if (strMarcar.Contains("4a"))
+                            {
+                                strMarcar = strMarcar.Replace("4a:", "");
+                                strMarcar = strMarcar.Replace("4a.", "");
+                                if (strMarcar.StartsWith("4a"))
+                                {
+                                    strMarcar = strMarcar.Replace("4a", "");
+                                }
+                                me.Label = FieldLabel_IssueDate;
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                strNext = "Expires";
+                                continue;
+                            }
+                        }
+                        if (strNext == "Expires")
+                        {
+
+                            for (int i = nIndex; i < OCRRawDataFields.Length; i++)
+                            {
+
+                                strMarcar = OCRRawDataFields[i].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if (strMarcar.Contains("4b."))
+                                {
+                                    strMarcar = strMarcar.Replace("4b.", "");
+                                    me.Label = FieldLabel_ExpireDate;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = FieldLabel_Address;
+                                    nIndex = i - 3;
+                                    break;
+                                }
+
+                            }
+                        }
+                        if (strNext == FieldLabel_Address)
+                        {
+
+                            for (int i = nIndex; i < OCRRawDataFields.Length; i++)
+                            {
+
+                                strMarcar = OCRRawDataFields[i].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if (strMarcar.Contains("5.") || (strMarcar.Contains("5") && i >= 11))
+                                {
+                                    strMarcar = strMarcar.Replace("5.", "");
+                                    if (strMarcar.StartsWith("5"))
+                                    {
+                                        strMarcar = strMarcar.Replace("5", "");
+                                    }
+                                    me.Label = FieldLabel_Address;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = "sex";
+                                    nIndex = i;
+                                    break;
+                                }
+
+                            }
+                        }
+                        if (strNext == "sex")
+                        {
+
+                            for (int i = nIndex; i < OCRRawDataFields.Length; i++)
+                            {
+
+                                strMarcar = OCRRawDataFields[i].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if (strMarcar.Contains("6."))
+                                {
+                                    strMarcar = strMarcar.Replace("6.", "");
+                                    me.Label = FieldLabel_Sex;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = FieldLabel_Restrictions;
+                                    nIndex = i + 1;
+                                    break;
+                                }
+
+                            }
+                        }
+                        if (strNext == FieldLabel_Restrictions)
+                        {
+                            for (int i = nIndex; i < OCRRawDataFields.Length; i++)
+                            {
+
+                                strMarcar = OCRRawDataFields[i].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if (strMarcar.Contains("Z.") || strMarcar.Contains("7.") || strMarcar.StartsWith("Z"))
+                                {
+                                    strMarcar = strMarcar.Replace("Z.", "");
+                                    strMarcar = strMarcar.Replace("7.", "");
+                                    if (strMarcar.StartsWith("Z"))
+                                    {
+                                        strMarcar = strMarcar.Remove(0, 1);
+
+                                    }
+                                    me.Label = FieldLabel_Restrictions;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = "LicenseNumber";
+                                    nIndex = i;
+                                    break;
+                                }
+                                else
+                                {
+                                    me.Label = FieldLabel_Restrictions;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = "LicenseNumber";
+                                    nIndex = i;
+                                    break;
+                                }
+                            }
+                        }
+                        if (strNext == "LicenseNumber")
+                        {
+                            for (int i = nIndex; i < OCRRawDataFields.Length; i++)
+                            {
+
+                                strMarcar = OCRRawDataFields[i].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if (strMarcar.Contains("8.") || strMarcar.Contains("3.") || strMarcar.Count(char.IsDigit) > 8)
+                                {
+                                    strMarcar = strMarcar.Replace("8.", "");
+                                    strMarcar = strMarcar.Replace("3.", "");
+                                    me.Label = FieldLabel_License_Number;
+                                    me.Text = strMarcar;
+                                    me.Score = field.Score;
+                                    me.Aoi = field.Aoi;
+                                    me.FieldSource = field.FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = "--";
+                                    nIndex = i;
+                                    bFound = true;
+                                    break;
+                                }
+
+                            }
+                        }
+
+                    }
+
+                    if (!bFound)
+                    {
+
+                        for (int i = 0; i < OCRRawDataFields.Length; i++)
+                        {
+
+                            string strMarcar2 = OCRRawDataFields[i].Text;
+                            strMarcar2 = Regex.Replace(strMarcar2, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            if (strMarcar2 == string.Empty)
+                            {
+                                continue;
+                            }
+                            if (!strMarcar2.Contains("-") && strMarcar2.Count(char.IsDigit) > 8)
+                            {
+                                strMarcar2 = strMarcar2.Replace("8.", "");
+                                strMarcar2 = strMarcar2.Replace("3.", "");
+                                me.Label = FieldLabel_License_Number;
+                                me.Text = strMarcar2;
+                                me.Score = OCRRawDataFields[i].Score;
+                                me.Aoi = OCRRawDataFields[i].Aoi;
+                                me.FieldSource = OCRRawDataFields[i].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                break;
+                            }
+
+                        }
+
+
+                    }
+                }
+                else if (sDocumentInfo.DocumentType == eDocumentType.DL && sDocumentInfo.DocumentSubType == "NewDL")
+                {
+                    sDocumentInfo.FaceImage = GetImage(strImage, 89, 105, 689, 752);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, 89, 900, 689, 230);
+
+
+                    for (int i = 0; i < OCRRawDataFields.Length; i++)
+                    {
+                        SOCRField me = new SOCRField();
+                        string strMarcar = OCRRawDataFields[i].Text;
+                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        if (strMarcar == string.Empty)
+                        {
+                            continue;
+                        }
+
+                        if (strNext == "" && strMarcar.Contains("APELLIDO"))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 1].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_Last_Name;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 1].Score;
+                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "FirstName";
+
+                            }
+                        }
+                        else if (strNext == "FirstName" && (strMarcar.Contains("NOMBRE") || strMarcar.Contains("NOMRE")))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 1].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_First_Name;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 1].Score;
+                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = FieldLabel_Sex;
+
+                            }
+                        }
+                        else if (strNext == FieldLabel_Sex && strMarcar.Contains("SEXO"))
+                        {
+
+                            for (int x = i; x < OCRRawDataFields.Length; x++)
+                            {
+                                strMarcar = OCRRawDataFields[x].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                if(strMarcar.Length!=1)
+                                {
+                                    continue;
+                                }
+                                me.Label = FieldLabel_Sex;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[x].Score;
+                                me.Aoi = OCRRawDataFields[x].Aoi;
+                                me.FieldSource = OCRRawDataFields[x].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "DateOfBirth";
+
+                                break;
+
+                            }
+                        }
+                        else if (strNext == "DateOfBirth" && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("-"))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                for (int x = i; x < OCRRawDataFields.Length; x++)
+                                {
+                                    strMarcar = OCRRawDataFields[x].Text;
+                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    if (strMarcar == string.Empty)
+                                    {
+                                        continue;
+                                    }
+                                    me.Label = FieldLabel_DOB;
+                                    me.Text = strMarcar;
+                                    me.Score = OCRRawDataFields[x].Score;
+                                    me.Aoi = OCRRawDataFields[x].Aoi;
+                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+
+                                    strNext = "PlaceOfBirth";
+                                    break;
+                                }
+                            }
+                        }
+                        else if (strNext == "PlaceOfBirth" && (strMarcar.Contains("POB") || strMarcar.Contains("DAD/PO")))
+                        {
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_POB;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "IssueAuth";
+
+                            }
+                        }
+                        else if (strNext == "IssueAuth" && (strMarcar.Contains("ISSAUTH")))
+                        {
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_Issuing_Authority;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2 ].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "IssueDate";
+
+                            }
+                        }
+                        else if (strNext == "IssueAuth" && (strMarcar.Contains("9.")))
+                        {
+
+                            strMarcar = OCRRawDataFields[i].Text;
+                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            if (strMarcar == string.Empty)
+                            {
+                                continue;
+                            }
+                            strMarcar = strMarcar.Replace("9.", "");
+                            me.Label = FieldLabel_Issuing_Authority;
+                            me.Text = strMarcar;
+                            me.Score = OCRRawDataFields[i].Score;
+                            me.Aoi = OCRRawDataFields[i].Aoi;
+                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+                            strNext = "IssueDate";
+
+
+                        }
+
+
+
+                        else if (strNext == "IssueDate" && strMarcar.Contains("FECH"))
+                        {
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_IssueDate;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "ExpirationDate";
+
+                            }
+                        }
+                        else if (strNext == "ExpirationDate" && strMarcar.Contains("EXP"))
+                        {
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_ExpireDate;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "LicenseNumber";
+
+                            }
+                        }
+                        else if (strNext == "LicenseNumber" && strMarcar.Contains("LICE"))
+                        {
+
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_License_Number;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = FieldLabel_Category;
+
+                            }
+                        }
+                        else if (strMarcar.Count(char.IsDigit) > 9)
+                        {
+                            strMarcar = OCRRawDataFields[i].Text;
+                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            if (strMarcar == string.Empty)
+                            {
+                                continue;
+                            }
+
+                            me.Label = FieldLabel_License_Number;
+                            me.Text = strMarcar;
+                            me.Score = OCRRawDataFields[i].Score;
+                            me.Aoi = OCRRawDataFields[i].Aoi;
+                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+                            strNext = FieldLabel_Category;
+
+
+
+                        }
+
+
+
+
+                        else if (strNext == FieldLabel_Category && strMarcar.Contains("CATE"))
+                        {
+
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_Category;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "--";
+
+                            }
+                        }
+                    }
+
+
+
+                }
+                else if (sDocumentInfo.DocumentType == eDocumentType.ID && sDocumentInfo.DocumentSubType == "OldID")
+                {
+                    bool bSignatureFound = false;
+
+                    foreach (var field in OCRRawDataFields)
+                    {
+                        SOCRField me = new SOCRField();
+
+                        string strMarcar = field.Text;
+                        if (strMarcar.Contains("FIRM") && strMarcar.Contains("CED"))
+                        {
+                            bSignatureFound = true;
+                            break;
+                        }
+                    }
+                    if (bSignatureFound == true)
+                    {
+                        sDocumentInfo.FaceImage = GetImage(strImage, 715, 195, 240, 265);
+                        sDocumentInfo.SignatureImage = GetImage(strImage, 725, 470, 230, 105);
+                    }
+                    else
+                    {
+                        sDocumentInfo.FaceImage = GetImage(strImage, 90, 270, 390, 540);
+                    }
+                    foreach (var field in OCRRawDataFields)
+                    {
+                        if (field.Text.Length == 1) continue;
+
+                        SOCRField me = new SOCRField();
+
+                        string strMarcar = field.Text;
+                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        if (strMarcar == string.Empty)
+                        {
+                            continue;
+                        }
+                        if (strMarcar.Contains("IDENT") && strMarcar.Contains("CEDU"))
+                        {
+
+                            me.Label = FieldLabel_CardType;
+
+                            me.Text = "IDENTIFICACION Y CEDULACION";
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(me);
+                            continue;
+
+                        }
+
+                        if (strMarcar.Count(char.IsDigit) > 5)
+                        {
+                            if (strMarcar.Contains("8."))
+                            {
+                                strMarcar = strMarcar.Replace("8.", "");
+
+                            }
+                            if (strMarcar.Contains("N."))
+                            {
+                                strMarcar = strMarcar.Replace("N.", "");
+
+                            }
+
+                            bool bDash = false;
+                            if (strMarcar.Contains("-"))
+                            {
+                                bDash = true;
+                            }
+                            strMarcar = System.Text.RegularExpressions.Regex.Replace(strMarcar, @"\D", "");
+                            if (strMarcar.Length == 10)
+                            {
+
+                                if (bDash == true)
+                                {
+                                    strMarcar = strMarcar.Insert(9, "-");
+                                }
+
+                                me.Label = FieldLabel_ID_Number;
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(me);
+                                continue;
+
+                            }
+
+                        }
+                        else
+                        {
+
+
+                            if (strMarcar.Contains("CIUDADAN"))
+                            {
+
+
+                                me.Label = FieldLabel_Type;
+
+                                me.Text = "CIUDADANiA";
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(me);
+                                continue;
+                            }
+
+                            if (strMarcar.Contains("APELLIDO") && strMarcar.Contains("NOMBRES"))
+                            {
+                                strNext = "LastNameNext";
+                                continue;
+                            }
+
+                        }
+
+
+                        if (strNext == "LastNameNext")
+                        {
+
+                            me.Label = FieldLabel_Last_Name;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(me);
+
+                            strNext = "FirtNameNext";
+                            continue;
+                        }
+                        if (strNext == "FirtNameNext")
+                        {
+                            me.Label = FieldLabel_First_Name;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+                            strNext = "NamesDone";
+                            continue;
+                        }
+                        if (strNext == "NamesDone")
+                        {
+                            if (strMarcar.Contains("LUGA") && strMarcar.Contains("IMIENTO"))
+                            {
+                                strNext = "PlaceOfBirth";
+
+                                continue;
+
+
+
+                            }
+
+                        }
+                        if (strNext == "PlaceOfBirth")
+                        {
+                            me.Label = FieldLabel_POB;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+                            strNext = "PlaceOfBirth2";
+                            continue;
+                        }
+                        if (strNext == "PlaceOfBirth2")
+                        {
+                            me.Label = FieldLabel_POB2;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+                            strNext = "PlaceOfVoting";
+                            continue;
+                        }
+
+                        if (strNext == "PlaceOfVoting")
+                        {
+                            me.Label = FieldLabel_Place_Of_Voting;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(me);
+
+                            strNext = "Dob";
+                            continue;
+                        }
+                        if (strNext == "Dob")
+                        {
+
+                            strMarcar = System.Text.RegularExpressions.Regex.Replace(strMarcar, @"\D", "");
+                            if (strMarcar.Length == 8)
+                            {
+                                strMarcar = strMarcar.Insert(4, "-").Insert(7, "-");
+                                me.Label = FieldLabel_DOB;
+
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                strNext = FieldLabel_Nationality;
+                                continue;
+                            }
+
+                        }
+                        if (strNext == FieldLabel_Nationality)
+                        {
+                            if (strMarcar.Contains("NACIONALIDAD"))
+                            {
+                                strMarcar = strMarcar.Replace("NACIONALIDAD", "");
+                                me.Label = FieldLabel_Nationality;
+
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+                                strNext = FieldLabel_Sex;
+                                continue;
+                            }
+
+                        }
+                        if (strNext == FieldLabel_Sex)
+                        {
+                            if (strMarcar.Contains("SEXO"))
+                            {
+                                strMarcar = strMarcar.Replace("SEXO", "");
+                                me.Label = FieldLabel_Sex;
+
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = FieldLabel_Status;
+                                continue;
+
+                            }
+
+                        }
+
+                        if (strNext == FieldLabel_Status)
+                        {
+                            if (strMarcar.Contains("ESTADO") && strMarcar.Contains("CIVIL"))
+                            {
+                                strMarcar = strMarcar.Replace("ESTADO CIVIL", "");
+
+                                me.Label = FieldLabel_Status;
+
+                                me.Text = strMarcar;
+                                me.Score = field.Score;
+                                me.Aoi = field.Aoi;
+                                me.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "Status1";
+                                continue;
+                            }
+
+                        }
+                        if (strNext == "Status1")
+                        {
+
+                            if (strMarcar.Contains("FIRM"))
+                            {
+                                continue;
+                            }
+                            me.Label = FieldLabel_Status1;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+
+                            strNext = "Status2";
+                            continue;
+                        }
+                        if (strNext == "Status2")
+                        {
+                            if (strMarcar.Contains("FIRM"))
+                            {
+                                continue;
+                            }
+                            me.Label = FieldLabel_Status2;
+
+                            me.Text = strMarcar;
+                            me.Score = field.Score;
+                            me.Aoi = field.Aoi;
+                            me.FieldSource = field.FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+                        }
+
+                    }
+                }
+                else if (sDocumentInfo.DocumentType == eDocumentType.ID && sDocumentInfo.DocumentSubType == "NewID")
+                {
+                    int dif = 95;
+                    int dif2 = 200;
+                    int fw = 590;
+                    int f2h = 775;
+
+                    int rt = 520;
+                    int rt2 = 775;
+                    int rtw = 800;
+                    int rth = 250;
+
+
+                    for (int i = 0; i < OCRRawDataFields.Length; i++)
+                    {
+
+                        string strMarcar = OCRRawDataFields[i].Text;
+                        if (strMarcar.Contains("CEDULA"))
+                        {
+                            dif = OCRRawDataFields[i].Aoi.X + 15;
+                            dif2 = OCRRawDataFields[i].Aoi.Y + 285;
+
+                            rt = OCRRawDataFields[i].Aoi.X + 670;
+                            rt2 = OCRRawDataFields[i].Aoi.Y + 1070;
+                            break;
+                        }
+                    }
+
+
+                    sDocumentInfo.FaceImage = GetImage(strImage, dif, dif2, fw, f2h);
+
+                    sDocumentInfo.SignatureImage = GetImage(strImage, rt, rt2, rtw, rth);
+
+                    for (int i = 0; i < OCRRawDataFields.Length; i++)
+                    {
+                        SOCRField me = new SOCRField();
+                        string strMarcar = OCRRawDataFields[i].Text;
+                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        if (strMarcar == string.Empty)
+                        {
+                            continue;
+                        }
+
+                        if (strNext == "" && strMarcar.Contains("APELLIDO"))
+                        {
+                            if (i + 2 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 1].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_Last_Name;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 1].Score;
+                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+
+                                me = new SOCRField();
+
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_Last_Name2;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "FirstName";
+
+                            }
+                        }
+                        else if (strNext == "FirstName" && strMarcar.Contains("NOMBRE"))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                for (int x = i + 1; x < OCRRawDataFields.Length; x++)
+                                {
+                                    strMarcar = OCRRawDataFields[x].Text;
+                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    if (strMarcar == string.Empty)
+                                    {
+                                        continue;
+                                    }
+                                    me.Label = FieldLabel_First_Name;
+                                    me.Text = strMarcar;
+                                    me.Score = OCRRawDataFields[x].Score;
+                                    me.Aoi = OCRRawDataFields[x].Aoi;
+                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+
+                                    strNext = FieldLabel_Nationality;
+                                    break;
+                                }
+                            }
+                        }
+                        else if (strNext == FieldLabel_Nationality && strMarcar.Contains("NACIONAL"))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                for (int x = i + 1; x < OCRRawDataFields.Length; x++)
+                                {
+
+
+                                    strMarcar = OCRRawDataFields[x].Text;
+                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    if (strMarcar == string.Empty)
+                                    {
+                                        continue;
+                                    }
+                                    me.Label = FieldLabel_Nationality;
+                                    me.Text = strMarcar;
+                                    me.Score = OCRRawDataFields[i + 1].Score;
+                                    me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+
+                                    strNext = FieldLabel_Sex;
+                                    break;
+                                }
+                            }
+                        }
+                        else if (strNext == FieldLabel_Sex && strMarcar.Contains("SEX"))
+                        {
+
+                            if (i + 3 < OCRRawDataFields.Length)
+                            {
+                                for (int x = i + 1; x < OCRRawDataFields.Length; x++)
+                                {
+                                    strMarcar = OCRRawDataFields[x].Text;
+                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    if (strMarcar == string.Empty || strMarcar.Contains("FECHA") || strMarcar.Count(char.IsDigit) > 4)
+                                    {
+                                        continue;
+                                    }
+                                    me.Label = FieldLabel_Sex;
+                                    me.Text = strMarcar;
+                                    me.Score = OCRRawDataFields[x].Score;
+                                    me.Aoi = OCRRawDataFields[x].Aoi;
+                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+
+                                    strNext = "DateOfBirth";
+                                    break;
+                                }
+                            }
+                        }
+                        else if (strNext == "DateOfBirth" && (strMarcar.Contains("FECH") || strMarcar.Contains("NACIM")))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                for (int x = i + 1; x < OCRRawDataFields.Length; x++)
+                                {
+
+                                    strMarcar = OCRRawDataFields[x].Text;
+                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    if (strMarcar == string.Empty || strMarcar.Count(char.IsDigit) <= 4)
+                                    {
+                                        continue;
+                                    }
+                                    me.Label = FieldLabel_DOB;
+                                    me.Text = strMarcar;
+                                    me.Score = OCRRawDataFields[i + 1].Score;
+                                    me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                    sDocumentInfo.Fields.Add(me);
+                                    strNext = "PlaceOfBirth";
+                                    break;
+                                }
+                            }
+                        }
+                        else if (strNext == "PlaceOfBirth" && strMarcar.Contains("LUGAR"))
+                        {
+                            if (i + 4 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 2].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+
+                                me.Label = FieldLabel_POB;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 2].Score;
+                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                me = new SOCRField();
+
+                                strMarcar = OCRRawDataFields[i + 4].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+                                me.Label = FieldLabel_POB2;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 4].Score;
+                                me.Aoi = OCRRawDataFields[i + 4].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 4].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "DocumentNumber";
+
+                            }
+                        }
+
+                        else if (strNext == "DocumentNumber" && (strMarcar.Contains("DOCUMENT") || strMarcar.Count(char.IsDigit) > 8))
+                        {
+                            int add = 2;
+                            if (strMarcar.Count(char.IsDigit) > 8)
+                            {
+                                add = 0;
+                            }
+                            if (i + add < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + add].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_DOC_Number;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + add].Score;
+                                me.Aoi = OCRRawDataFields[i + add].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + add].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = "ExpireDate";
+
+                            }
+                        }
+                        else if (strNext == "ExpireDate" && strMarcar.Contains("VENCIMIENTO"))
+                        {
+                            if (i + 1 < OCRRawDataFields.Length)
+                            {
+                                strMarcar = OCRRawDataFields[i + 1].Text;
+                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                if (strMarcar == string.Empty)
+                                {
+                                    continue;
+                                }
+
+                                me.Label = FieldLabel_ExpireDate;
+                                me.Text = strMarcar;
+                                me.Score = OCRRawDataFields[i + 1].Score;
+                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+
+                                sDocumentInfo.Fields.Add(me);
+
+                                strNext = FieldLabel_ID_Number;
+
+                            }
+                        }
+
+                        else if (strNext == FieldLabel_ID_Number && strMarcar.Contains("NUI"))
+                        {
+
+                            strMarcar = OCRRawDataFields[i].Text;
+                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            strMarcar = strMarcar.Replace("NUI", "");
+                            strMarcar = strMarcar.Replace(".", "");
+
+                            if (strMarcar == string.Empty)
+                            {
+                                continue;
+                            }
+
+                            me.Label = FieldLabel_ID_Number;
+                            me.Text = strMarcar;
+                            me.Score = OCRRawDataFields[i].Score;
+                            me.Aoi = OCRRawDataFields[i].Aoi;
+                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+
+                            sDocumentInfo.Fields.Add(me);
+
+                            break;
+
+
+                        }
+
+
+
+
+                    }
+
+
+
+                }
+
+
+            }
+
+
+            if (sDocumentInfo.Fields.Count > 0) nRetVal = 1;
+
+
+            mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_Ecuador Ends retVal = " + nRetVal);
+            return nRetVal;
+        }
+
+
+        private void ResetDocumentInfo(ref SDocumentInfo sDocumentInfo)
+        {
+            sDocumentInfo.DocumentCountry = eDocumentCountry.NotFound;
+            sDocumentInfo.DocumentRegion = eDocumentRegion.NotFound;
+            sDocumentInfo.DocumentState = eDocumentState.NotFound;
+            sDocumentInfo.DocumentType = eDocumentType.NotFound;
+            sDocumentInfo.FaceImage = null;
+            sDocumentInfo.SignatureImage = null;
+            sDocumentInfo.Fields = null;
+        }
+
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace TORRADOR.Readers.Interop
+{
+    #region Structs
+
+    //==================================================================================
+    // mDL RELATED
+    //==================================================================================
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    internal struct eDV_mDLData
+    {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string FamilyName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string GivenName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        public string BirthDate;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        public string IssueDate;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        public string ExpiryDate;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        public string IssuingCountry;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string IssuingAuthority;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string DocumentNumber;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50000)]
+        public byte[] Photo;
+        public int PhotoLen;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
+        public eDV_mDLDrivingPrivileges[] DrivingPrivileges;
+        public int DrivingPrivilegesCount;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        public string UnDistinguishedSign;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string AdminNumber;
+        public int Sex;
+        public int Height;
+        public int Weight;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        public string EyeColor;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        public string HairColor;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string BirthPlace;            
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string ResidentAddress;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        public string PhotoCaptureDate;
+        public int AgeInYears;
+        public int AgeBirthYear;
+        public eDV_RequestAgeOverNNResult AgeOverNNValue1Result;
+        public eDV_RequestAgeOverNNResult AgeOverNNValue2Result;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        public string IssuingJurisdiction;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        public string Nationality;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string ResidentCity;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string ResidentState;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        public string ResidentPostalCode;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        public string ResidentCountry;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string FamilyNameNationalCharacter;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string GivenNameNationalCharacter;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50000)]
+        public byte[] SignatureUsualMark;            
+        public int SignatureUsualMarkLen;
+        public int BiometricTemplateCount;
+        public IntPtr BiometricTemplates;
+    }
+
+    //==================================================================================
+    // DGC RELATED
+    //==================================================================================
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    internal struct eDV_DigitalGreenCertificateData
+    {
+        public eDV_HealthCertificateClaim CertificateClaim;
+
+        public eDV_DGCVaccinationGroup VaccinationGroup;
+        public eDV_DGCTestGroup TestGroup;
+        public eDV_DGCRecoveryGroup RecoveryGroup;
+
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        public string Version;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string Surnames;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string StandardizedSurnames;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string Fornames;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        public string StandardizedFornames;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        public string DateOfBirth;
+    };
+
+    #endregion
+}
