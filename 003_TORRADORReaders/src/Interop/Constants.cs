@@ -24,6 +24,8 @@ namespace TORRADOR.Readers.Interop
 
 		public const int AAMVA_SEX_FIELD_LENGTH = 8 ;
 
+		public const int AAMVA_MAX_DATA_ELEMENTS = 64 ;
+
 		public const int MAX_CHECKDIGITDATA_COUNT = 5 ;
 
 		public const int MAX_OPTIONAL_DATA_LENGTH = 40 ;

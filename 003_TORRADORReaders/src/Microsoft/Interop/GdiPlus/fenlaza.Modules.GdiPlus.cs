@@ -33,6 +33,10 @@ namespace Microsoft.Interop.GdiPlus
 
     #region Enums
 
+    internal enum GpStatus
+    {
+    }
+
     internal enum ImageLockMode
     {
         Read = 1,
