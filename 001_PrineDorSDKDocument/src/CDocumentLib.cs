@@ -1287,7 +1287,7 @@ namespace PrineDor.SDK.Document
                     }
                     if (bLicNumb == false && strMarcar.Count(char.IsDigit) > 5)
                     {
-                        if (sDocumentInfo.DocumentType == eDocumentType.DL)
+                        if (sDocumentInfo.DocumentType != eDocumentType.ID)
                         {
                             strMarcar = strMarcar.Replace("DL", "");
                             me.Label = FieldLabel_License_Number;
