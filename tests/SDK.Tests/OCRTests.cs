@@ -32,8 +32,8 @@ namespace SDK.Tests
             string strImage = TestImages.DrawText(900, 200, ("LEFT WORD", 40, 60, 40), ("EYES BRN", 560, 60, 40));
             COCRLib ocr = new COCRLib(TestImages.Device(true, out _));
 
-            Assert.Equal("EYES BRN", ocr.ExtractTextFromGliph(strImage, "EYES", 540, 40, 320, 90, 110));
-            Assert.Equal("LEFT WORD", ocr.ExtractTextFromGliph(strImage, "LEFT", 20, 40, 400, 90, 0));
+            Assert.Equal("EYES BRN", ocr.ExtractTextFromGliph(strImage, "GliphTest1", 540, 40, 320, 90, 110));
+            Assert.Equal("LEFT WORD", ocr.ExtractTextFromGliph(strImage, "GliphTest2", 20, 40, 400, 90, 0));
         }
 
         [Fact]
