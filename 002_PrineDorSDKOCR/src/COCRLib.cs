@@ -105,11 +105,6 @@ namespace PrineDor.SDK.OCR
         public string ExtractTextFromGliph(string strFile, string strFieldName, int x, int y, int w, int h, int nThreshHold)
         {
             string strData = "";
-            if (!mScanDevice.GetIsOCRAllowed())
-            {
-                mScanDevice.WriteToLog("COCRLib:ExtractTextFromGliph OCR NOT Allowed");
-                return strData;
-            }
             string strNewFile = strFile;
             FileSystemInfo fi = new FileInfo(strFile);
             string TmpgliphFile = Path.GetTempPath() + strFieldName + fi.Extension;

@@ -55,10 +55,8 @@ namespace SDK.Tests
             COCRLib ocr = new COCRLib(TestImages.Device(false, out string strLog));
 
             Assert.Null(ocr.GetRawDataFields(strImage));
-            Assert.Equal("", ocr.ExtractTextFromGliph(strImage, "TEXT", 0, 0, 400, 100, 0));
             string strLogText = File.ReadAllText(strLog);
             Assert.Contains("COCRLib:GetRawDataFields OCR NOT Allowed", strLogText);
-            Assert.Contains("COCRLib:ExtractTextFromGliph OCR NOT Allowed", strLogText);
         }
     }
 }
