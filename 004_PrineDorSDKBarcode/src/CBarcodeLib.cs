@@ -115,7 +115,7 @@ namespace PrineDor.SDK.Barcode
                     {
                         if (barcodeResult != null)
                         {
-                            string[] lines = barcodeResult.Text.Replace("DLDAQ", "DL\nDAQ").Split('\n');
+                            string[] lines = barcodeResult.Text.Replace("DLDAQ", "DL\nDAQ").Split('\n', '\r');
 
                             foreach (string line in lines)
                             {

@@ -9,7 +9,7 @@ namespace SDK.Tests
 {
     public class BarcodeTests
     {
-        const string AAMVA = "@\n\u001e\rANSI 636014080002DL00410278ZC03190008DLDAQD1234567\nDCSPUBLIC\nDACJOHN\nDBB01311990\nDBA01312030\nDAJCA\n";
+        const string AAMVA = "@\n\u001e\rANSI 636014080002DL00410278ZC03190008DLDAQD1234567\nDCSPUBLIC\nDACJOHN\nDBB01311990\nDBA01312030\nDAJCA\nDAYGRN\rZCZCAGRN\nZCBNONE\r";
 
         static string DrawBarcode(BarcodeFormat format, string strText)
         {
@@ -49,6 +49,7 @@ namespace SDK.Tests
             Assert.Equal("JOHN", byTitle["First Name"]);
             Assert.Equal("01311990", byTitle["Date of Birth"]);
             Assert.Equal("CA", byTitle["Jurisdiction Code"]);
+            Assert.Equal("GRN", byTitle["Eye Color"]);
             Assert.All(fields, f => Assert.Equal(CBarcodeLib.eBarcodeType.PDF_417, f.BarcodeType));
         }
 
