@@ -399,7 +399,7 @@ namespace PrineDor.SDK.Document
                     rotatedImage.SetResolution(originalImage.HorizontalResolution, originalImage.VerticalResolution);
                     using (Graphics g = Graphics.FromImage(rotatedImage))
                     {
-                        g.TranslateTransform(rotatedImage.Width / 2, rotatedImage.Height / 2);
+                        g.TranslateTransform(rotatedImage.Width / 2f, rotatedImage.Height / 2f);
                         g.RotateTransform(angle);
                         g.TranslateTransform(-originalImage.Width / 2f, -originalImage.Height / 2f);
                         g.DrawImage(originalImage, new PointF(0, 0));

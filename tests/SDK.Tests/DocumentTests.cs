@@ -217,6 +217,25 @@ namespace SDK.Tests
                 Assert.Equal(Color.Black.ToArgb(), rotated.GetPixel(50, 20).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), rotated.GetPixel(50, 250).ToArgb());
             }
+
+            string strOdd = TestImages.TempPath(".png");
+            using (Bitmap bmp = new Bitmap(31, 21))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                {
+                    g.Clear(Color.White);
+                }
+                bmp.SetPixel(0, 0, Color.Red);
+                bmp.Save(strOdd);
+            }
+
+            lib.RotateImage(strOdd, 90);
+
+            using (Bitmap rotated = new Bitmap(strOdd))
+            {
+                Assert.Equal(new Size(21, 31), rotated.Size);
+                Assert.Equal(Color.Red.ToArgb(), rotated.GetPixel(20, 0).ToArgb());
+            }
         }
     }
 }
