@@ -24,7 +24,8 @@ enum { DF_STRING = 0, DF_BINARY, DF_STRUCT };
 enum { MB_RESERVED = 0, MB_EPC, MB_TID, MB_USER };
 #define ERROR_CODE_COUNT 208
 #define RTE670X_FAMILY 1
-#define MAX_PAYLOAD 65536
+/* At least the largest struct the wrapper reads from a swipe item: AAMVAData, 65,829 bytes. */
+#define MAX_PAYLOAD 131072
 
 typedef void (*DataCallback)(void *aParam, int aSequenceNum, int aDataType, int aDataLen, void *aDataPtr);
 typedef void (*EventCallback)(void *aParam, int aEventType);
@@ -130,6 +131,7 @@ static void *SwipeDelivery(void *aText)
         int item, format, consumed;
         if (sscanf(line, "%d %d%n", &item, &format, &consumed) != 2)
             continue;
+        memset(payload, 0, MAX_PAYLOAD);
         int len = ParseHex(line + consumed, payload, MAX_PAYLOAD, NULL);
         DataCallback data;
         EventCallback event;
