@@ -411,10 +411,10 @@ namespace PrineDor.SDK.Document
         }
         private RectangleF CalculateRotatedBounds(Bitmap image, float angle)
         {
-            Matrix rotationMatrix = new Matrix();
+            using Matrix rotationMatrix = new Matrix();
             rotationMatrix.Rotate(angle);
 
-            GraphicsPath path = new GraphicsPath();
+            using GraphicsPath path = new GraphicsPath();
             path.AddRectangle(new RectangleF(0, 0, image.Width, image.Height));
             path.Transform(rotationMatrix);
             return path.GetBounds();
@@ -425,6 +425,7 @@ namespace PrineDor.SDK.Document
             int nWrongTextCounter = 0;
 
             OCRRawDataFields = mCOCRLib.GetRawDataFields(strImage);
+            if (OCRRawDataFields == null) return false;
 
             foreach (var field in OCRRawDataFields)
             {
@@ -445,9 +446,10 @@ namespace PrineDor.SDK.Document
             else
             {
                 nAngle = nAngle + 90;
+                // a quarter turn a try; the fourth brings the file back as it was
+                RotateImage(strImage, 90);
                 if (nAngle < 360)
                 {
-                    RotateImage(strImage, nAngle);
                     return DetectAngle(strImage, ref OCRRawDataFields, ref nAngle);
                 }
 
@@ -1118,7 +1120,8 @@ namespace PrineDor.SDK.Document
             {
                 mScanDevice.WriteToLog("CDocumentLib:GetImage Starts");
 
-                System.Drawing.Bitmap BitmapImage = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(strImage));
+                using System.Drawing.Image SrcImage = System.Drawing.Image.FromFile(strImage);
+                using System.Drawing.Bitmap BitmapImage = new System.Drawing.Bitmap(SrcImage);
                 Bitmap clone = BitmapImage.Clone(new System.Drawing.Rectangle(x, y, w, h), BitmapImage.PixelFormat);
 
                 mScanDevice.WriteToLog("CDocumentLib:GetImage Ends");
@@ -1219,7 +1222,7 @@ namespace PrineDor.SDK.Document
                 {
                     OCR.COCRLib.SOCRField me = new OCR.COCRLib.SOCRField();
                     string strMarcar = field.Text;
-                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                     if (strMarcar == string.Empty)
                     {
                         continue;
@@ -1455,7 +1458,7 @@ namespace PrineDor.SDK.Document
                         continue;
 
                     }
-                    if ((bDOB == false && strMarcar.Contains("DOB")) || strMarcar.Contains("POB"))
+                    if (bDOB == false && (strMarcar.Contains("DOB") || strMarcar.Contains("POB")))
                     {
                         strMarcar = strMarcar.Replace("DOB", "");
                         strMarcar = strMarcar.Replace("POB", "");
@@ -1642,10 +1645,9 @@ namespace PrineDor.SDK.Document
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-
+                mScanDevice.WriteToLog("CDocumentLib:ProcessDocument_California: " + ex.Message, ScanDeviceLib.eLogType.Error);
             }
 
 
@@ -1685,7 +1687,7 @@ namespace PrineDor.SDK.Document
                     {
                         me = new SOCRField();
                         string strMarcar = field.Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                         if (strMarcar == string.Empty)
                         {
                             continue;
@@ -1866,7 +1868,7 @@ namespace PrineDor.SDK.Document
                             {
 
                                 strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -1876,9 +1878,9 @@ namespace PrineDor.SDK.Document
                                     strMarcar = strMarcar.Replace("4b.", "");
                                     me.Label = FieldLabel_ExpireDate;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = FieldLabel_Address;
@@ -1895,7 +1897,7 @@ namespace PrineDor.SDK.Document
                             {
 
                                 strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -1909,9 +1911,9 @@ namespace PrineDor.SDK.Document
                                     }
                                     me.Label = FieldLabel_Address;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = "sex";
@@ -1928,7 +1930,7 @@ namespace PrineDor.SDK.Document
                             {
 
                                 strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -1938,9 +1940,9 @@ namespace PrineDor.SDK.Document
                                     strMarcar = strMarcar.Replace("6.", "");
                                     me.Label = FieldLabel_Sex;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = FieldLabel_Restrictions;
@@ -1956,7 +1958,7 @@ namespace PrineDor.SDK.Document
                             {
 
                                 strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -1972,9 +1974,9 @@ namespace PrineDor.SDK.Document
                                     }
                                     me.Label = FieldLabel_Restrictions;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = "LicenseNumber";
@@ -1985,9 +1987,9 @@ namespace PrineDor.SDK.Document
                                 {
                                     me.Label = FieldLabel_Restrictions;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = "LicenseNumber";
@@ -2002,7 +2004,7 @@ namespace PrineDor.SDK.Document
                             {
 
                                 strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2013,9 +2015,9 @@ namespace PrineDor.SDK.Document
                                     strMarcar = strMarcar.Replace("3.", "");
                                     me.Label = FieldLabel_License_Number;
                                     me.Text = strMarcar;
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    me.Score = OCRRawDataFields[i].Score;
+                                    me.Aoi = OCRRawDataFields[i].Aoi;
+                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = "--";
@@ -2036,7 +2038,7 @@ namespace PrineDor.SDK.Document
                         {
 
                             string strMarcar2 = OCRRawDataFields[i].Text;
-                            strMarcar2 = Regex.Replace(strMarcar2, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            strMarcar2 = Regex.Replace(strMarcar2, @"[^\p{L}0-9\s@#\-.+,/]", "");
                             if (strMarcar2 == string.Empty)
                             {
                                 continue;
@@ -2070,7 +2072,7 @@ namespace PrineDor.SDK.Document
                     {
                         SOCRField me = new SOCRField();
                         string strMarcar = OCRRawDataFields[i].Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                         if (strMarcar == string.Empty)
                         {
                             continue;
@@ -2081,7 +2083,7 @@ namespace PrineDor.SDK.Document
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2104,7 +2106,7 @@ namespace PrineDor.SDK.Document
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2128,7 +2130,7 @@ namespace PrineDor.SDK.Document
                             for (int x = i; x < OCRRawDataFields.Length; x++)
                             {
                                 strMarcar = OCRRawDataFields[x].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2158,7 +2160,7 @@ namespace PrineDor.SDK.Document
                                 for (int x = i; x < OCRRawDataFields.Length; x++)
                                 {
                                     strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                     if (strMarcar == string.Empty)
                                     {
                                         continue;
@@ -2181,7 +2183,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2204,7 +2206,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2226,7 +2228,7 @@ namespace PrineDor.SDK.Document
                         {
 
                             strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                             if (strMarcar == string.Empty)
                             {
                                 continue;
@@ -2252,7 +2254,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2275,7 +2277,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2299,7 +2301,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2320,7 +2322,7 @@ namespace PrineDor.SDK.Document
                         else if (strMarcar.Count(char.IsDigit) > 9)
                         {
                             strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                             if (strMarcar == string.Empty)
                             {
                                 continue;
@@ -2349,7 +2351,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2403,7 +2405,7 @@ namespace PrineDor.SDK.Document
                         SOCRField me = new SOCRField();
 
                         string strMarcar = field.Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                         if (strMarcar == string.Empty)
                         {
                             continue;
@@ -2720,7 +2722,7 @@ namespace PrineDor.SDK.Document
                     {
                         SOCRField me = new SOCRField();
                         string strMarcar = OCRRawDataFields[i].Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                         if (strMarcar == string.Empty)
                         {
                             continue;
@@ -2731,7 +2733,7 @@ namespace PrineDor.SDK.Document
                             if (i + 2 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2749,7 +2751,7 @@ namespace PrineDor.SDK.Document
                                 me = new SOCRField();
 
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2774,7 +2776,7 @@ namespace PrineDor.SDK.Document
                                 for (int x = i + 1; x < OCRRawDataFields.Length; x++)
                                 {
                                     strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                     if (strMarcar == string.Empty)
                                     {
                                         continue;
@@ -2801,16 +2803,16 @@ namespace PrineDor.SDK.Document
 
 
                                     strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                     if (strMarcar == string.Empty)
                                     {
                                         continue;
                                     }
                                     me.Label = FieldLabel_Nationality;
                                     me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i + 1].Score;
-                                    me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                    me.Score = OCRRawDataFields[x].Score;
+                                    me.Aoi = OCRRawDataFields[x].Aoi;
+                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
 
@@ -2827,7 +2829,7 @@ namespace PrineDor.SDK.Document
                                 for (int x = i + 1; x < OCRRawDataFields.Length; x++)
                                 {
                                     strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                     if (strMarcar == string.Empty || strMarcar.Contains("FECHA") || strMarcar.Count(char.IsDigit) > 4)
                                     {
                                         continue;
@@ -2853,16 +2855,16 @@ namespace PrineDor.SDK.Document
                                 {
 
                                     strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                     if (strMarcar == string.Empty || strMarcar.Count(char.IsDigit) <= 4)
                                     {
                                         continue;
                                     }
                                     me.Label = FieldLabel_DOB;
                                     me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i + 1].Score;
-                                    me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                    me.Score = OCRRawDataFields[x].Score;
+                                    me.Aoi = OCRRawDataFields[x].Aoi;
+                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
 
                                     sDocumentInfo.Fields.Add(me);
                                     strNext = "PlaceOfBirth";
@@ -2875,7 +2877,7 @@ namespace PrineDor.SDK.Document
                             if (i + 4 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2893,7 +2895,7 @@ namespace PrineDor.SDK.Document
                                 me = new SOCRField();
 
                                 strMarcar = OCRRawDataFields[i + 4].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2921,7 +2923,7 @@ namespace PrineDor.SDK.Document
                             if (i + add < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + add].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2944,7 +2946,7 @@ namespace PrineDor.SDK.Document
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strMarcar == string.Empty)
                                 {
                                     continue;
@@ -2967,7 +2969,7 @@ namespace PrineDor.SDK.Document
                         {
 
                             strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^a-zA-Z0-9\s@#-].+,/", "");
+                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
                             strMarcar = strMarcar.Replace("NUI", "");
                             strMarcar = strMarcar.Replace(".", "");
 
