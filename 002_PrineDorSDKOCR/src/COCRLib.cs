@@ -77,7 +77,7 @@ namespace PrineDor.SDK.OCR
                 }
                 Bitmap loadedImage = new Bitmap(new MemoryStream(imageByte));
                 OCRResult ocrResult = new OCRResult();
-                PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
+                using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
                 ocrResult = engine.DetectText(loadedImage);
                 loadedImage.Dispose();
                 if (ocrResult != null)
@@ -108,11 +108,10 @@ namespace PrineDor.SDK.OCR
             string strNewFile = strFile;
             FileSystemInfo fi = new FileInfo(strFile);
             string TmpgliphFile = Path.GetTempPath() + strFieldName + fi.Extension;
-            CropImage(strFile, TmpgliphFile, x, y, w, h);
-            strNewFile = TmpgliphFile;
+            strNewFile = CropImage(strFile, TmpgliphFile, x, y, w, h) ? TmpgliphFile : "";
             if (nThreshHold > 0)
             {
-                if (TmpgliphFile != "")
+                if (strNewFile != "")
                 {
                     strNewFile = ConvertToBW(TmpgliphFile, nThreshHold);
                 }
@@ -125,12 +124,13 @@ namespace PrineDor.SDK.OCR
                 OCRModelConfig paddleOCR = null;
                 OCRParameter OCRPara = new OCRParameter();
                 OCRResult ocrResult = new OCRResult();
-                PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
+                using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
                 ocrResult = engine.DetectText(loadedImage);
                 strData = ocrResult.Text;
                 if (strData == "")
                 {
-                    imageByte = System.IO.File.ReadAllBytes(strFile);
+                    imageByte = System.IO.File.ReadAllBytes(TmpgliphFile);
+                    loadedImage.Dispose();
                     loadedImage = new Bitmap(new MemoryStream(imageByte));
                     ocrResult = new OCRResult();
                     ocrResult = engine.DetectText(loadedImage);
@@ -174,7 +174,7 @@ namespace PrineDor.SDK.OCR
                 bool bSucess = false;
                 if (strFileName != "")
                 {
-                    FileStream InStream = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
+                    using FileStream InStream = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
                     Image SrcImage = Image.FromStream(InStream);
                     Bitmap InBitmap = (Bitmap)SrcImage;
 

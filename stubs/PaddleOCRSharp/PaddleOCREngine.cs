@@ -37,7 +37,7 @@ namespace PaddleOCRSharp
         public string Text { get; set; } = "";
     }
 
-    public class PaddleOCREngine
+    public class PaddleOCREngine : IDisposable
     {
         // tesseract reads small glyphs badly, so lines lower than this are scaled up first
         const int MinLineImageHeight = 60;
@@ -135,6 +135,11 @@ namespace PaddleOCRSharp
             }
             result.Text = string.Join("\n", result.TextBlocks.Select(b => b.Text));
             return result;
+        }
+
+        /// <summary>Nothing to release: tesseract runs as its own process for each call.</summary>
+        public void Dispose()
+        {
         }
 
         static bool SameLine(TextBlock a, TextBlock b)

@@ -34,6 +34,21 @@ namespace SDK.Tests
 
             Assert.Equal("EYES BRN", ocr.ExtractTextFromGliph(strImage, "GliphTest1", 540, 40, 320, 90, 110));
             Assert.Equal("LEFT WORD", ocr.ExtractTextFromGliph(strImage, "GliphTest2", 20, 40, 400, 90, 0));
+
+            // light grey text turns white at the threshold: the region is read again as it is, not the whole image
+            using (Bitmap bmp = new Bitmap(strImage))
+            {
+                for (int x = 540; x < 900; x++)
+                {
+                    for (int y = 0; y < 200; y++)
+                    {
+                        int v = 140 + bmp.GetPixel(x, y).R * 115 / 255;
+                        bmp.SetPixel(x, y, Color.FromArgb(v, v, v));
+                    }
+                }
+                bmp.Save(strImage + ".png");
+            }
+            Assert.Equal("EYES BRN", ocr.ExtractTextFromGliph(strImage + ".png", "GliphTest3", 540, 40, 320, 90, 110));
         }
 
         [Fact]
