@@ -422,8 +422,8 @@ namespace TORRADOR.Readers.FullPage
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASIssuingEntityChoice
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] private char[] IssuingState;
-		private EIDASPlace IssuingPlace;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] public char[] IssuingState;
+		public EIDASPlace IssuingPlace;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASIssuingEntity

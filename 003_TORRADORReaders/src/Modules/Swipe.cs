@@ -1176,8 +1176,10 @@ namespace TORRADOR.Readers.Modules
         /// </summary>
         private static void MarshalledDataCallback(IntPtr aParam, int aSequenceNum, FullPage.DataFormat aDataType, int aDataLen, IntPtr aDataPtr)
         {
-            // With no handler registered, the native data is not converted at all.
-            if (realDataCallback != null)
+            // With no handler registered, the native data is not converted at all. The handler is
+            // read once, so a Shutdown on another thread can't clear it between the check and the call.
+            DataDelegate lDataCallback = realDataCallback;
+            if (lDataCallback != null)
             {
                 // Stays null for struct items that MarshalStructToObject does not handle, so the
                 // client handler can receive null.
@@ -1204,7 +1206,7 @@ namespace TORRADOR.Readers.Modules
                 Swipe.SwipeItem dataType = (Swipe.SwipeItem)aSequenceNum;
                 // The object's runtime type depends on the item and the data format, so the client
                 // has to cast it according to dataType.
-                realDataCallback(dataType, data);
+                lDataCallback(dataType, data);
             }
         }
 
@@ -1213,10 +1215,12 @@ namespace TORRADOR.Readers.Modules
         /// </summary>
         private static void MarshalledEventCallback(IntPtr aParam, FullPage.EventCode aEventType)
         {
-            // As with data, events arriving before Initialise or after Shutdown are dropped.
-            if (realEventCallback != null)
+            // As with data, events arriving before Initialise or after Shutdown are dropped, and the
+            // handler is read once.
+            FullPage.EventDelegate lEventCallback = realEventCallback;
+            if (lEventCallback != null)
             {
-                realEventCallback(aEventType);
+                lEventCallback(aEventType);
             }
         }
 
