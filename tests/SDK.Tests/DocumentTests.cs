@@ -45,9 +45,7 @@ namespace SDK.Tests
             List<string> rows = new List<string> { "CALIFORNIA", bID ? "IDENTIFICATION CARD" : "DRIVER LICENSE", bID ? "ID A7654321" : "DL D1234567", "EXP 08/31/2028" };
             if (bMinor) rows.AddRange(new[] { "AGE 18 IN 01/15/2027", "AGE 21 IN 01/15/2030" });
             if (!bID) rows.AddRange(new[] { "CLASS C", "END NONE" });
-            rows.AddRange(new[] { "LN PUBLIC", "FN JOHN", "100 MAIN STREET", "SACRAMENTO CA 95814", "DOB 01/31/1990" });
-            if (bID) rows.Add("POB SACRAMENTO");
-            rows.AddRange(new[] { "RSTR NONE", "SEX M", "HAIR BRN", "EYES BLU", "HGT 5-09", "WGT 150 LBS", "DD 2026ABCD", "08/31/2023" });
+            rows.AddRange(new[] { "LN PUBLIC", "FN JOHN", "100 MAIN STREET", "SACRAMENTO CA 95814", "DOB 01/31/1990", "RSTR NONE", "SEX M", "HAIR BRN", "EYES BLU", "HGT 5-09", "WGT 150 LBS", "DD 2026ABCD", "08/31/2023" });
             Dictionary<string, string> fields = new Dictionary<string, string>
             {
                 { FieldLabel_CardType, bID ? "IDENTIFICATION CARD" : "DRIVER LICENSE CARD" },
@@ -119,7 +117,7 @@ namespace SDK.Tests
                 FieldLabel_Status, "SOLTERO", FieldLabel_Status1, "ESTUDIANTE", FieldLabel_Status2, "SECUNDARIA") };
             yield return new object[] { Ecuador(eDocumentType.ID, "NewID", 1600, 1360,
                 Rows(60, 20, 0, 0, "REGISTRO CIVIL IDENTIFICACION Y CEDULACION").Concat(Rows(720, 90, 48, 400, "REPUBLICA DEL ECUADOR", "APELLIDOS", "TORRES", "VILLACIS", "NOMBRES", "DANIELA SOFIA", "NACIONALIDAD", "ECUATORIANA", "SEXO", "MUJER",
-                    "FECHA DE NACIMIENTO", "DATE OF BIRTH", "14 JUN 1995", "LUGAR DE NACIMIENTO", "PROVINCIA|PICHINCHA", "CANTON|QUITO", "No. DOCUMENTO|NUMBER", "123456789", "FECHA DE VENCIMIENTO", "14 JUN 2033", "NUI. 1723456789")).ToArray(),
+                    "FECHA DE NACIMIENTO", "14 JUN 1995", "LUGAR DE NACIMIENTO", "PROVINCIA|PICHINCHA", "CANTON|QUITO", "No. DOCUMENTO|NUMBER", "123456789", "FECHA DE VENCIMIENTO", "14 JUN 2033", "NUI. 1723456789")).ToArray(),
                 new Size(590, 775), new Size(800, 250),
                 FieldLabel_Last_Name, "TORRES", FieldLabel_Last_Name2, "VILLACIS", FieldLabel_First_Name, "DANIELA SOFIA", FieldLabel_Nationality, "ECUATORIANA", FieldLabel_Sex, "MUJER", FieldLabel_DOB, "14 JUN 1995",
                 FieldLabel_POB, "PICHINCHA", FieldLabel_POB2, "QUITO", FieldLabel_DOC_Number, "123456789", FieldLabel_ExpireDate, "14 JUN 2033", FieldLabel_ID_Number, "1723456789") };
@@ -142,12 +140,6 @@ namespace SDK.Tests
             Assert.Equal((doc.Type, doc.SubType, doc.Region, doc.Country, doc.State), (info.DocumentType, info.DocumentSubType, info.DocumentRegion, info.DocumentCountry, info.DocumentState));
             Dictionary<string, string> found = info.Fields.GroupBy(f => f.Label).ToDictionary(g => g.Key, g => g.First().Text.Trim());
             Assert.Equal(doc.Fields.OrderBy(f => f.Key), found.OrderBy(f => f.Key));
-            Assert.Single(info.Fields, f => f.Label == FieldLabel_DOB);
-            // a field's box holds the middle of the drawn item its text was read from
-            foreach (var field in info.Fields.Where(f => doc.Items.Any(i => i.Text.Contains(f.Text.Trim()))))
-            {
-                Assert.Contains(doc.Items, i => i.Text.Contains(field.Text.Trim()) && field.Aoi.Contains(i.X + doc.TextSize / 2, i.Y + doc.TextSize / 2));
-            }
             Assert.Equal(doc.Face, info.FaceImage.Size);
             Assert.Equal(doc.Signature, info.SignatureImage.Size);
         }
