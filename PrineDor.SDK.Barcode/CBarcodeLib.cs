@@ -48,9 +48,9 @@ namespace PrineDor.SDK.Barcode
 
         ScanDeviceLib mScanDevice;
 
-        public CBarcodeLib(ScanDeviceLib hwnd)
+        public CBarcodeLib(ScanDeviceLib scanDevice)
         {
-            mScanDevice = hwnd;
+            mScanDevice = scanDevice;
         }
         public int GetBarcodeRawData(string strImageFileName, ref string strBarcodeData)
         {

@@ -34,7 +34,7 @@ namespace PrineDor.SDK.Document
         struct SBestMatch
         {
             public string Value;
-            public double MatchPrecentage;
+            public double MatchPercentage;
         }
 
         public enum eDocumentRegion
@@ -381,9 +381,9 @@ namespace PrineDor.SDK.Document
 
         #region Constructor & Destructor
 
-        public CDocumentLib(ScanDeviceLib hwnd)
+        public CDocumentLib(ScanDeviceLib scanDevice)
         {
-            mScanDevice = hwnd;
+            mScanDevice = scanDevice;
             mCOCRLib= new OCR.COCRLib(mScanDevice);
         }
         #endregion
@@ -872,8 +872,8 @@ namespace PrineDor.SDK.Document
             states.Add("Wisconsin");
             states.Add("Wyoming");
 
-            SBestMatch bMatch;
-            bMatch = new SBestMatch();
+            SBestMatch sBestMatch;
+            sBestMatch = new SBestMatch();
 
             foreach (var field in OCRRawDataFields)
             {
@@ -892,17 +892,17 @@ namespace PrineDor.SDK.Document
                     }
                     else
                     {
-                        double temp = CalculateSimilarityPercentage2(new string(states[i].ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()), new string(field.Text.ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()));
+                        double similarity = CalculateSimilarityPercentage2(new string(states[i].ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()), new string(field.Text.ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()));
 
-                        if (bMatch.MatchPrecentage < temp)
+                        if (sBestMatch.MatchPercentage < similarity)
                         {
-                            bMatch.MatchPrecentage = temp;
-                            bMatch.Value = states[i];
+                            sBestMatch.MatchPercentage = similarity;
+                            sBestMatch.Value = states[i];
                             continue;
                         }
                         if(new string(field.Text.ToUpper().Where(c => !Char.IsWhiteSpace(c)).ToArray()).Contains("YORKSTATE"))
                         {
-                            bMatch.MatchPrecentage= 0;
+                            sBestMatch.MatchPercentage= 0;
                             sDocumentInfo.DocumentRegion = eDocumentRegion.USA;
                             sDocumentInfo.DocumentCountry = eDocumentCountry.United_States;
                             sDocumentInfo.DocumentState = eDocumentState.New_York;
@@ -921,18 +921,17 @@ namespace PrineDor.SDK.Document
 
             }
 
-            if (bMatch.MatchPrecentage >= 80.0d && bFound == false)
+            if (sBestMatch.MatchPercentage >= 80.0d && bFound == false)
             {
                 sDocumentInfo.DocumentRegion = eDocumentRegion.USA;
                 sDocumentInfo.DocumentCountry = eDocumentCountry.United_States;
-                convertStateToID(bMatch.Value, ref sDocumentInfo.DocumentState);
+                convertStateToID(sBestMatch.Value, ref sDocumentInfo.DocumentState);
             }
 
         }
         public static double CalculateSimilarityPercentage2(string string1, string string2)
         {
-            double similarity = JaroWinklerDistance(string1, string2);
-            return (double)similarity * 100.00d;
+            return JaroWinklerDistance(string1, string2) * 100.00d;
         }
 
 
@@ -991,7 +990,7 @@ namespace PrineDor.SDK.Document
 
             return ((double)matches / string1.Length +
                    (double)matches / string2.Length +
-                   (double)(matches - transpositions / 2.0) / matches) / 3.0;
+                   (matches - transpositions / 2.0) / matches) / 3.0;
         }
         public int ProcessDocument(string strImage, ref SDocumentInfo sDocumentInfo, ref int nAngle)
         {
@@ -1142,8 +1141,8 @@ namespace PrineDor.SDK.Document
 
         public RectangleF ScaleInnerRectangle(SizeF originalSize, RectangleF originalRect, SizeF newSize)
         {
-            float scaleX = (float)newSize.Width / (float)originalSize.Width;
-            float scaleY = (float)newSize.Height / (float)originalSize.Height;
+            float scaleX = newSize.Width / originalSize.Width;
+            float scaleY = newSize.Height / originalSize.Height;
 
             float scaledX = (int)(originalRect.X * scaleX);
             int scaledY = (int)(originalRect.Y * scaleY);
@@ -1220,50 +1219,50 @@ namespace PrineDor.SDK.Document
                 }
                 foreach (OCR.COCRLib.SOCRField field in OCRRawDataFields)
                 {
-                    OCR.COCRLib.SOCRField me = new OCR.COCRLib.SOCRField();
-                    string strMarcar = field.Text;
-                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                    if (strMarcar == string.Empty)
+                    OCR.COCRLib.SOCRField sField = new OCR.COCRLib.SOCRField();
+                    string strText = field.Text;
+                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                    if (strText == string.Empty)
                     {
                         continue;
                     }
-                    strMarcar = strMarcar.ToUpper();
+                    strText = strText.ToUpper();
 
                     if (bCardType == false)
                     {
-                        if (strMarcar.Contains("DRIVER") || strMarcar.Contains("LICE") || strMarcar.Contains("COMMERCIA"))
+                        if (strText.Contains("DRIVER") || strText.Contains("LICE") || strText.Contains("COMMERCIA"))
                         {
-                            if (strMarcar.Contains("COMMERCIA"))
+                            if (strText.Contains("COMMERCIA"))
                             {
-                                me.Text = "COMMERCIAL DRIVER LICENSE";
+                                sField.Text = "COMMERCIAL DRIVER LICENSE";
                             }
                             else
                             {
-                                me.Text = "DRIVER LICENSE CARD";
+                                sField.Text = "DRIVER LICENSE CARD";
 
                             }
 
 
-                            me.Label = FieldLabel_CardType;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Label = FieldLabel_CardType;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
                             bCardType = true;
                             continue;
                         }
 
-                        if (strMarcar.Contains("IDENT") || strMarcar.Contains("FICAT"))
+                        if (strText.Contains("IDENT") || strText.Contains("FICAT"))
                         {
 
-                            me.Label = FieldLabel_CardType;
-                            me.Text = "IDENTIFICATION CARD";
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Label = FieldLabel_CardType;
+                            sField.Text = "IDENTIFICATION CARD";
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
                             bCardType = true;
                             continue;
@@ -1272,365 +1271,365 @@ namespace PrineDor.SDK.Document
                         continue;
                     }
 
-                    if (bClass == false && strMarcar.Contains("CLAS"))
+                    if (bClass == false && strText.Contains("CLAS"))
                     {
 
-                        strMarcar = strMarcar.Replace("CLASS", "");
-                        strMarcar = strMarcar.Trim();
+                        strText = strText.Replace("CLASS", "");
+                        strText = strText.Trim();
 
-                        me.Label = FieldLabel_Class;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Label = FieldLabel_Class;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bClass = true;
                         continue;
                     }
-                    if (bLicNumb == false && strMarcar.Count(char.IsDigit) > 5)
+                    if (bLicNumb == false && strText.Count(char.IsDigit) > 5)
                     {
                         if (sDocumentInfo.DocumentType != eDocumentType.ID)
                         {
-                            strMarcar = strMarcar.Replace("DL", "");
-                            me.Label = FieldLabel_License_Number;
+                            strText = strText.Replace("DL", "");
+                            sField.Label = FieldLabel_License_Number;
 
                         }
                         else
                         {
-                            strMarcar = strMarcar.Replace("ID", "");
-                            me.Label = FieldLabel_ID_Number;
+                            strText = strText.Replace("ID", "");
+                            sField.Label = FieldLabel_ID_Number;
 
                         }
 
-                        strMarcar = strMarcar.Trim();
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Trim();
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bLicNumb = true;
                         continue;
 
                     }
 
 
-                    if (bExpDate == false && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("/"))
+                    if (bExpDate == false && strText.Count(char.IsDigit) > 5 && strText.Contains("/"))
                     {
-                        strMarcar = strMarcar.Replace("EXP", "");
-                        strMarcar = strMarcar.Replace("EXR", "");
-                        strMarcar = strMarcar.Replace("FXP", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_ExpireDate;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("EXP", "");
+                        strText = strText.Replace("EXR", "");
+                        strText = strText.Replace("FXP", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_ExpireDate;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bExpDate = true;
                         continue;
 
                     }
 
 
-                    if (bEndorsment == false && strMarcar.Contains("END"))
+                    if (bEndorsment == false && strText.Contains("END"))
                     {
-                        strMarcar = strMarcar.Replace("END", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Endorsement;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("END", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Endorsement;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bEndorsment = true;
                         continue;
 
                     }
 
-                    if (bAge21 == false && strMarcar.Contains("AGE") && strMarcar.Contains("21"))
+                    if (bAge21 == false && strText.Contains("AGE") && strText.Contains("21"))
                     {
-                        strMarcar = strMarcar.Replace(" ", string.Empty);
-                        strMarcar = strMarcar.Replace("AGE21IN", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Age21;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace(" ", string.Empty);
+                        strText = strText.Replace("AGE21IN", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Age21;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bAge21 = true;
                         continue;
 
                     }
-                    if (bAge18 == false && strMarcar.Contains("AGE") && strMarcar.Contains("18"))
+                    if (bAge18 == false && strText.Contains("AGE") && strText.Contains("18"))
                     {
-                        strMarcar = strMarcar.Replace(" ", string.Empty);
-                        strMarcar = strMarcar.Replace("AGE18IN", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Age18;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace(" ", string.Empty);
+                        strText = strText.Replace("AGE18IN", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Age18;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bAge18 = true;
                         continue;
 
                     }
 
 
-                    if (bLastName == false && (strMarcar.StartsWith("LN") || strMarcar.StartsWith("I.N")))
+                    if (bLastName == false && (strText.StartsWith("LN") || strText.StartsWith("I.N")))
                     {
-                        if (strMarcar.StartsWith("LN"))
+                        if (strText.StartsWith("LN"))
                         {
-                            strMarcar = strMarcar.Replace("LN", "");
+                            strText = strText.Replace("LN", "");
                         }
-                        else if (strMarcar.StartsWith("I.N"))
+                        else if (strText.StartsWith("I.N"))
                         {
-                            strMarcar = strMarcar.Replace("I.N", "");
+                            strText = strText.Replace("I.N", "");
 
                         }
 
-                        strMarcar = strMarcar.Trim();
+                        strText = strText.Trim();
 
-                        me.Label = FieldLabel_Last_Name;
-                        me.Text = strMarcar;
+                        sField.Label = FieldLabel_Last_Name;
+                        sField.Text = strText;
 
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bLastName = true;
                         continue;
 
                     }
 
-                    if (bFirstName == false && strMarcar.Contains("FN"))
+                    if (bFirstName == false && strText.Contains("FN"))
                     {
-                        strMarcar = strMarcar.Replace("FN", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_First_Name;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("FN", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_First_Name;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bFirstName = true;
                         continue;
 
                     }
 
-                    if (bAddress == false && bFirstName == true && strMarcar.Count(char.IsDigit) > 2)
+                    if (bAddress == false && bFirstName == true && strText.Count(char.IsDigit) > 2)
                     {
 
 
-                        me.Label = FieldLabel_Address;
-                        me.Text = strMarcar;
+                        sField.Label = FieldLabel_Address;
+                        sField.Text = strText;
 
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bAddress = true;
                         continue;
 
                     }
-                    if (bCity == false && bAddress == true && strMarcar.Count(char.IsDigit) > 4)
+                    if (bCity == false && bAddress == true && strText.Count(char.IsDigit) > 4)
                     {
 
-                        me.Label = FieldLabel_City;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Label = FieldLabel_City;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bCity = true;
                         continue;
 
                     }
-                    if (bDOB == false && (strMarcar.Contains("DOB") || strMarcar.Contains("POB")))
+                    if (bDOB == false && (strText.Contains("DOB") || strText.Contains("POB")))
                     {
-                        strMarcar = strMarcar.Replace("DOB", "");
-                        strMarcar = strMarcar.Replace("POB", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_DOB;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("DOB", "");
+                        strText = strText.Replace("POB", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_DOB;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bDOB = true;
                         continue;
 
                     }
 
 
-                    if (bRest == false && strMarcar.Contains("RSTR"))
+                    if (bRest == false && strText.Contains("RSTR"))
                     {
 
-                        strMarcar = mCOCRLib.ExtractTextFromGliph(strImage,"RSTR", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
-                        strMarcar = strMarcar.Replace("RSTR", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Restrictions;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = mCOCRLib.ExtractTextFromGliph(strImage,"RSTR", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strText = strText.Replace("RSTR", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Restrictions;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bRest = true;
                         continue;
 
                     }
 
 
-                    if (bDonor == false && strMarcar.Contains("DONO"))
+                    if (bDonor == false && strText.Contains("DONO"))
                     {
 
-                        me.Label = FieldLabel_Donor;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Label = FieldLabel_Donor;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bDonor = true;
                         continue;
 
                     }
 
-                    if (bSex == false && strMarcar.Contains("SEX"))
+                    if (bSex == false && strText.Contains("SEX"))
                     {
 
-                        strMarcar = mCOCRLib.ExtractTextFromGliph(strImage,FieldLabel_Sex, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
-                        strMarcar = strMarcar.Replace("SEX", "");
-                        strMarcar = strMarcar.Trim();
-                        if (strMarcar.Contains("M"))
+                        strText = mCOCRLib.ExtractTextFromGliph(strImage,FieldLabel_Sex, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strText = strText.Replace("SEX", "");
+                        strText = strText.Trim();
+                        if (strText.Contains("M"))
                         {
-                            strMarcar = "M";
+                            strText = "M";
                         }
-                        else if (strMarcar.Contains("F"))
+                        else if (strText.Contains("F"))
                         {
-                            strMarcar = "F";
+                            strText = "F";
                         }
-                        me.Label = FieldLabel_Sex;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Label = FieldLabel_Sex;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bSex = true;
                         continue;
 
                     }
 
 
-                    if (bHair == false && strMarcar.Contains("HAIR"))
+                    if (bHair == false && strText.Contains("HAIR"))
                     {
 
-                        strMarcar = strMarcar.Replace("HAIR", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Hair;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("HAIR", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Hair;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bHair = true;
                         continue;
 
                     }
-                    if (bEyes == false && strMarcar.Contains("EYES"))
+                    if (bEyes == false && strText.Contains("EYES"))
                     {
 
-                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage,"EYES", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
-                        strMarcar = strMarcar.Replace("EYES", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Eyes;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = mCOCRLib.ExtractTextFromGliph( strImage,"EYES", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strText = strText.Replace("EYES", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Eyes;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bEyes = true;
                         continue;
 
                     }
-                    if (bHeigth == false && strMarcar.Contains("HGT"))
+                    if (bHeigth == false && strText.Contains("HGT"))
                     {
 
-                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage, FieldLabel_Height, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
-                        strMarcar = strMarcar.Replace("HGT", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Height;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = mCOCRLib.ExtractTextFromGliph( strImage, FieldLabel_Height, field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 110);
+                        strText = strText.Replace("HGT", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Height;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bHeigth = true;
                         continue;
 
                     }
-                    if (bWeight == false && strMarcar.Contains("LBS"))
+                    if (bWeight == false && strText.Contains("LBS"))
                     {
 
-                        strMarcar = strMarcar.Replace("WGT", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Weight;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = strText.Replace("WGT", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Weight;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bWeight = true;
                         continue;
 
                     }
 
-                    if (bLimit == false && strMarcar.Contains("DD"))
+                    if (bLimit == false && strText.Contains("DD"))
                     {
 
-                        strMarcar = mCOCRLib.ExtractTextFromGliph( strImage, "DD", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 100);
-                        strMarcar = strMarcar.Replace("DD", "");
-                        strMarcar = strMarcar.Trim();
-                        me.Label = FieldLabel_Limitations;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        strText = mCOCRLib.ExtractTextFromGliph( strImage, "DD", field.Aoi.X, field.Aoi.Y, field.Aoi.Width, field.Aoi.Height, 100);
+                        strText = strText.Replace("DD", "");
+                        strText = strText.Trim();
+                        sField.Label = FieldLabel_Limitations;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bLimit = true;
                         continue;
 
                     }
 
-                    if (bIssuDate == false && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("/"))
+                    if (bIssuDate == false && strText.Count(char.IsDigit) > 5 && strText.Contains("/"))
                     {
-                        me.Label = FieldLabel_IssueDate;
-                        me.Text = strMarcar;
-                        me.Score = field.Score;
-                        me.Aoi = field.Aoi;
-                        me.FieldSource = field.FieldSource;
+                        sField.Label = FieldLabel_IssueDate;
+                        sField.Text = strText;
+                        sField.Score = field.Score;
+                        sField.Aoi = field.Aoi;
+                        sField.FieldSource = field.FieldSource;
 
-                        sDocumentInfo.Fields.Add(me);
+                        sDocumentInfo.Fields.Add(sField);
                         bIssuDate = true;
                         continue;
 
@@ -1682,31 +1681,31 @@ namespace PrineDor.SDK.Document
 
                     sDocumentInfo.SignatureImage = GetImage(strImage, 50, 925, 680, 335);
 
-                    SOCRField me = new SOCRField();
+                    SOCRField sField = new SOCRField();
                     foreach (var field in OCRRawDataFields)
                     {
-                        me = new SOCRField();
-                        string strMarcar = field.Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                        if (strMarcar == string.Empty)
+                        sField = new SOCRField();
+                        string strText = field.Text;
+                        strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                        if (strText == string.Empty)
                         {
                             continue;
                         }
-                        if (strNext == "" && (strMarcar.Contains("+") || strMarcar.Contains("-")))
+                        if (strNext == "" && (strText.Contains("+") || strText.Contains("-")))
                         {
-                            if (strMarcar.Length < 5)
+                            if (strText.Length < 5)
                             {
-                                me.Label = FieldLabel_BloodType;
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Label = FieldLabel_BloodType;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                             }
                             continue;
                         }
-                        if (strMarcar == "ECUADOR")
+                        if (strText == "ECUADOR")
                         {
                             strNext = "LastName";
                             continue;
@@ -1714,19 +1713,19 @@ namespace PrineDor.SDK.Document
 
                         if (strNext == "LastName")
                         {
-                            if ((strMarcar.Contains("1.") || strMarcar.Contains("1") || strMarcar.Contains("I.") || strMarcar.Contains("L.")) && strMarcar.Count(char.IsDigit) < 2)
+                            if ((strText.Contains("1.") || strText.Contains("1") || strText.Contains("I.") || strText.Contains("L.")) && strText.Count(char.IsDigit) < 2)
                             {
-                                strMarcar = strMarcar.Replace("I.", "");
-                                strMarcar = strMarcar.Replace("1.", "");
-                                strMarcar = strMarcar.Replace("1", "");
+                                strText = strText.Replace("I.", "");
+                                strText = strText.Replace("1.", "");
+                                strText = strText.Replace("1", "");
 
-                                me.Label = FieldLabel_Last_Name;
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Label = FieldLabel_Last_Name;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 strNext = "FirstName";
                                 continue;
                             }
@@ -1734,18 +1733,18 @@ namespace PrineDor.SDK.Document
 
                         if (strNext == "FirstName")
                         {
-                            if (strMarcar.Contains("2.") || strMarcar.Contains("Z."))
+                            if (strText.Contains("2.") || strText.Contains("Z."))
                             {
-                                strMarcar = strMarcar.Replace("2.", "");
-                                strMarcar = strMarcar.Replace("Z.", "");
+                                strText = strText.Replace("2.", "");
+                                strText = strText.Replace("Z.", "");
 
-                                me.Label = FieldLabel_First_Name;
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Label = FieldLabel_First_Name;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 strNext = "DOB/POB";
                                 continue;
                             }
@@ -1753,79 +1752,79 @@ namespace PrineDor.SDK.Document
 
                         if (strNext == "DOB/POB")
                         {
-                            if (strMarcar.Contains("3."))
+                            if (strText.Contains("3."))
                             {
-                                strMarcar = strMarcar.Replace("3.", "");
-                                if (strMarcar.Contains("/"))
+                                strText = strText.Replace("3.", "");
+                                if (strText.Contains("/"))
                                 {
-                                    string[] mm = strMarcar.Split('/');
-                                    me.Label = FieldLabel_DOB;
-                                    me.Text = mm[0];
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    string[] mm = strText.Split('/');
+                                    sField.Label = FieldLabel_DOB;
+                                    sField.Text = mm[0];
+                                    sField.Score = field.Score;
+                                    sField.Aoi = field.Aoi;
+                                    sField.FieldSource = field.FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
 
 
-                                    me = new SOCRField();
-                                    me.Label = FieldLabel_POB;
-                                    me.Text = mm[1];
+                                    sField = new SOCRField();
+                                    sField.Label = FieldLabel_POB;
+                                    sField.Text = mm[1];
 
-                                    me.Score = field.Score;
-                                    me.Aoi = field.Aoi;
-                                    me.FieldSource = field.FieldSource;
+                                    sField.Score = field.Score;
+                                    sField.Aoi = field.Aoi;
+                                    sField.FieldSource = field.FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                 }
                                 else
                                 {
 
-                                    strMarcar = strMarcar.Replace("-", "");
+                                    strText = strText.Replace("-", "");
                                     string searchPattern = @"(?<=\d)(?=\D)";
-                                    string[] fields = Regex.Split(strMarcar, searchPattern);
+                                    string[] fields = Regex.Split(strText, searchPattern);
                                     if (fields.Length == 2)
                                     {
 
-                                        me.Label = FieldLabel_DOB;
-                                        me.Text = fields[0];
-                                        me.Score = field.Score;
-                                        me.Aoi = field.Aoi;
-                                        me.FieldSource = field.FieldSource;
+                                        sField.Label = FieldLabel_DOB;
+                                        sField.Text = fields[0];
+                                        sField.Score = field.Score;
+                                        sField.Aoi = field.Aoi;
+                                        sField.FieldSource = field.FieldSource;
 
-                                        sDocumentInfo.Fields.Add(me);
+                                        sDocumentInfo.Fields.Add(sField);
 
 
-                                        me = new SOCRField();
-                                        me.Label = FieldLabel_POB;
-                                        me.Text = fields[1];
+                                        sField = new SOCRField();
+                                        sField.Label = FieldLabel_POB;
+                                        sField.Text = fields[1];
 
-                                        me.Score = field.Score;
-                                        me.Aoi = field.Aoi;
-                                        me.FieldSource = field.FieldSource;
+                                        sField.Score = field.Score;
+                                        sField.Aoi = field.Aoi;
+                                        sField.FieldSource = field.FieldSource;
 
-                                        sDocumentInfo.Fields.Add(me);
+                                        sDocumentInfo.Fields.Add(sField);
                                     }
                                     else
                                     {
-                                        me.Label = FieldLabel_DOB;
-                                        me.Text = strMarcar;
-                                        me.Score = field.Score;
-                                        me.Aoi = field.Aoi;
-                                        me.FieldSource = field.FieldSource;
+                                        sField.Label = FieldLabel_DOB;
+                                        sField.Text = strText;
+                                        sField.Score = field.Score;
+                                        sField.Aoi = field.Aoi;
+                                        sField.FieldSource = field.FieldSource;
 
-                                        sDocumentInfo.Fields.Add(me);
+                                        sDocumentInfo.Fields.Add(sField);
 
 
-                                        me = new SOCRField();
-                                        me.Label = FieldLabel_POB;
-                                        me.Text = strMarcar;
+                                        sField = new SOCRField();
+                                        sField.Label = FieldLabel_POB;
+                                        sField.Text = strText;
 
-                                        me.Score = field.Score;
-                                        me.Aoi = field.Aoi;
-                                        me.FieldSource = field.FieldSource;
+                                        sField.Score = field.Score;
+                                        sField.Aoi = field.Aoi;
+                                        sField.FieldSource = field.FieldSource;
 
-                                        sDocumentInfo.Fields.Add(me);
+                                        sDocumentInfo.Fields.Add(sField);
 
                                     }
  
@@ -1842,21 +1841,21 @@ namespace PrineDor.SDK.Document
 
                         if (strNext == "Issued")
                         {
-                            if (strMarcar.Contains("4a"))
+                            if (strText.Contains("4a"))
                             {
-                                strMarcar = strMarcar.Replace("4a:", "");
-                                strMarcar = strMarcar.Replace("4a.", "");
-                                if (strMarcar.StartsWith("4a"))
+                                strText = strText.Replace("4a:", "");
+                                strText = strText.Replace("4a.", "");
+                                if (strText.StartsWith("4a"))
                                 {
-                                    strMarcar = strMarcar.Replace("4a", "");
+                                    strText = strText.Replace("4a", "");
                                 }
-                                me.Label = FieldLabel_IssueDate;
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Label = FieldLabel_IssueDate;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 strNext = "Expires";
                                 continue;
                             }
@@ -1867,22 +1866,22 @@ namespace PrineDor.SDK.Document
                             for (int i = nIndex; i < OCRRawDataFields.Length; i++)
                             {
 
-                                strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if (strMarcar.Contains("4b."))
+                                if (strText.Contains("4b."))
                                 {
-                                    strMarcar = strMarcar.Replace("4b.", "");
-                                    me.Label = FieldLabel_ExpireDate;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    strText = strText.Replace("4b.", "");
+                                    sField.Label = FieldLabel_ExpireDate;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = FieldLabel_Address;
                                     nIndex = i - 3;
                                     break;
@@ -1896,26 +1895,26 @@ namespace PrineDor.SDK.Document
                             for (int i = nIndex; i < OCRRawDataFields.Length; i++)
                             {
 
-                                strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if (strMarcar.Contains("5.") || (strMarcar.Contains("5") && i >= 11))
+                                if (strText.Contains("5.") || (strText.Contains("5") && i >= 11))
                                 {
-                                    strMarcar = strMarcar.Replace("5.", "");
-                                    if (strMarcar.StartsWith("5"))
+                                    strText = strText.Replace("5.", "");
+                                    if (strText.StartsWith("5"))
                                     {
-                                        strMarcar = strMarcar.Replace("5", "");
+                                        strText = strText.Replace("5", "");
                                     }
-                                    me.Label = FieldLabel_Address;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    sField.Label = FieldLabel_Address;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = "sex";
                                     nIndex = i;
                                     break;
@@ -1929,22 +1928,22 @@ namespace PrineDor.SDK.Document
                             for (int i = nIndex; i < OCRRawDataFields.Length; i++)
                             {
 
-                                strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if (strMarcar.Contains("6."))
+                                if (strText.Contains("6."))
                                 {
-                                    strMarcar = strMarcar.Replace("6.", "");
-                                    me.Label = FieldLabel_Sex;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    strText = strText.Replace("6.", "");
+                                    sField.Label = FieldLabel_Sex;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = FieldLabel_Restrictions;
                                     nIndex = i + 1;
                                     break;
@@ -1957,41 +1956,41 @@ namespace PrineDor.SDK.Document
                             for (int i = nIndex; i < OCRRawDataFields.Length; i++)
                             {
 
-                                strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if (strMarcar.Contains("Z.") || strMarcar.Contains("7.") || strMarcar.StartsWith("Z"))
+                                if (strText.Contains("Z.") || strText.Contains("7.") || strText.StartsWith("Z"))
                                 {
-                                    strMarcar = strMarcar.Replace("Z.", "");
-                                    strMarcar = strMarcar.Replace("7.", "");
-                                    if (strMarcar.StartsWith("Z"))
+                                    strText = strText.Replace("Z.", "");
+                                    strText = strText.Replace("7.", "");
+                                    if (strText.StartsWith("Z"))
                                     {
-                                        strMarcar = strMarcar.Remove(0, 1);
+                                        strText = strText.Remove(0, 1);
 
                                     }
-                                    me.Label = FieldLabel_Restrictions;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    sField.Label = FieldLabel_Restrictions;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = "LicenseNumber";
                                     nIndex = i;
                                     break;
                                 }
                                 else
                                 {
-                                    me.Label = FieldLabel_Restrictions;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    sField.Label = FieldLabel_Restrictions;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = "LicenseNumber";
                                     nIndex = i;
                                     break;
@@ -2003,23 +2002,23 @@ namespace PrineDor.SDK.Document
                             for (int i = nIndex; i < OCRRawDataFields.Length; i++)
                             {
 
-                                strMarcar = OCRRawDataFields[i].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if (strMarcar.Contains("8.") || strMarcar.Contains("3.") || strMarcar.Count(char.IsDigit) > 8)
+                                if (strText.Contains("8.") || strText.Contains("3.") || strText.Count(char.IsDigit) > 8)
                                 {
-                                    strMarcar = strMarcar.Replace("8.", "");
-                                    strMarcar = strMarcar.Replace("3.", "");
-                                    me.Label = FieldLabel_License_Number;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[i].Score;
-                                    me.Aoi = OCRRawDataFields[i].Aoi;
-                                    me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                    strText = strText.Replace("8.", "");
+                                    strText = strText.Replace("3.", "");
+                                    sField.Label = FieldLabel_License_Number;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[i].Score;
+                                    sField.Aoi = OCRRawDataFields[i].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = "--";
                                     nIndex = i;
                                     bFound = true;
@@ -2037,23 +2036,23 @@ namespace PrineDor.SDK.Document
                         for (int i = 0; i < OCRRawDataFields.Length; i++)
                         {
 
-                            string strMarcar2 = OCRRawDataFields[i].Text;
-                            strMarcar2 = Regex.Replace(strMarcar2, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                            if (strMarcar2 == string.Empty)
+                            string strText2 = OCRRawDataFields[i].Text;
+                            strText2 = Regex.Replace(strText2, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                            if (strText2 == string.Empty)
                             {
                                 continue;
                             }
-                            if (!strMarcar2.Contains("-") && strMarcar2.Count(char.IsDigit) > 8)
+                            if (!strText2.Contains("-") && strText2.Count(char.IsDigit) > 8)
                             {
-                                strMarcar2 = strMarcar2.Replace("8.", "");
-                                strMarcar2 = strMarcar2.Replace("3.", "");
-                                me.Label = FieldLabel_License_Number;
-                                me.Text = strMarcar2;
-                                me.Score = OCRRawDataFields[i].Score;
-                                me.Aoi = OCRRawDataFields[i].Aoi;
-                                me.FieldSource = OCRRawDataFields[i].FieldSource;
+                                strText2 = strText2.Replace("8.", "");
+                                strText2 = strText2.Replace("3.", "");
+                                sField.Label = FieldLabel_License_Number;
+                                sField.Text = strText2;
+                                sField.Score = OCRRawDataFields[i].Score;
+                                sField.Aoi = OCRRawDataFields[i].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 break;
                             }
 
@@ -2070,82 +2069,82 @@ namespace PrineDor.SDK.Document
 
                     for (int i = 0; i < OCRRawDataFields.Length; i++)
                     {
-                        SOCRField me = new SOCRField();
-                        string strMarcar = OCRRawDataFields[i].Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                        if (strMarcar == string.Empty)
+                        SOCRField sField = new SOCRField();
+                        string strText = OCRRawDataFields[i].Text;
+                        strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                        if (strText == string.Empty)
                         {
                             continue;
                         }
 
-                        if (strNext == "" && strMarcar.Contains("APELLIDO"))
+                        if (strNext == "" && strText.Contains("APELLIDO"))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 1].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_Last_Name;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 1].Score;
-                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                sField.Label = FieldLabel_Last_Name;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 1].Score;
+                                sField.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 1].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "FirstName";
 
                             }
                         }
-                        else if (strNext == "FirstName" && (strMarcar.Contains("NOMBRE") || strMarcar.Contains("NOMRE")))
+                        else if (strNext == "FirstName" && (strText.Contains("NOMBRE") || strText.Contains("NOMRE")))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 1].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_First_Name;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 1].Score;
-                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                sField.Label = FieldLabel_First_Name;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 1].Score;
+                                sField.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 1].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = FieldLabel_Sex;
 
                             }
                         }
-                        else if (strNext == FieldLabel_Sex && strMarcar.Contains("SEXO"))
+                        else if (strNext == FieldLabel_Sex && strText.Contains("SEXO"))
                         {
 
                             for (int x = i; x < OCRRawDataFields.Length; x++)
                             {
-                                strMarcar = OCRRawDataFields[x].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[x].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                if(strMarcar.Length!=1)
+                                if(strText.Length!=1)
                                 {
                                     continue;
                                 }
-                                me.Label = FieldLabel_Sex;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[x].Score;
-                                me.Aoi = OCRRawDataFields[x].Aoi;
-                                me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                sField.Label = FieldLabel_Sex;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[x].Score;
+                                sField.Aoi = OCRRawDataFields[x].Aoi;
+                                sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "DateOfBirth";
 
@@ -2153,94 +2152,94 @@ namespace PrineDor.SDK.Document
 
                             }
                         }
-                        else if (strNext == "DateOfBirth" && strMarcar.Count(char.IsDigit) > 5 && strMarcar.Contains("-"))
+                        else if (strNext == "DateOfBirth" && strText.Count(char.IsDigit) > 5 && strText.Contains("-"))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 for (int x = i; x < OCRRawDataFields.Length; x++)
                                 {
-                                    strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                    if (strMarcar == string.Empty)
+                                    strText = OCRRawDataFields[x].Text;
+                                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                    if (strText == string.Empty)
                                     {
                                         continue;
                                     }
-                                    me.Label = FieldLabel_DOB;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[x].Score;
-                                    me.Aoi = OCRRawDataFields[x].Aoi;
-                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                    sField.Label = FieldLabel_DOB;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[x].Score;
+                                    sField.Aoi = OCRRawDataFields[x].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
 
                                     strNext = "PlaceOfBirth";
                                     break;
                                 }
                             }
                         }
-                        else if (strNext == "PlaceOfBirth" && (strMarcar.Contains("POB") || strMarcar.Contains("DAD/PO")))
+                        else if (strNext == "PlaceOfBirth" && (strText.Contains("POB") || strText.Contains("DAD/PO")))
                         {
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_POB;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_POB;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "IssueAuth";
 
                             }
                         }
-                        else if (strNext == "IssueAuth" && (strMarcar.Contains("ISSAUTH")))
+                        else if (strNext == "IssueAuth" && (strText.Contains("ISSAUTH")))
                         {
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_Issuing_Authority;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2 ].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_Issuing_Authority;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2 ].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "IssueDate";
 
                             }
                         }
-                        else if (strNext == "IssueAuth" && (strMarcar.Contains("9.")))
+                        else if (strNext == "IssueAuth" && (strText.Contains("9.")))
                         {
 
-                            strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                            if (strMarcar == string.Empty)
+                            strText = OCRRawDataFields[i].Text;
+                            strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                            if (strText == string.Empty)
                             {
                                 continue;
                             }
-                            strMarcar = strMarcar.Replace("9.", "");
-                            me.Label = FieldLabel_Issuing_Authority;
-                            me.Text = strMarcar;
-                            me.Score = OCRRawDataFields[i].Score;
-                            me.Aoi = OCRRawDataFields[i].Aoi;
-                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+                            strText = strText.Replace("9.", "");
+                            sField.Label = FieldLabel_Issuing_Authority;
+                            sField.Text = strText;
+                            sField.Score = OCRRawDataFields[i].Score;
+                            sField.Aoi = OCRRawDataFields[i].Aoi;
+                            sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
                             strNext = "IssueDate";
 
@@ -2249,92 +2248,92 @@ namespace PrineDor.SDK.Document
 
 
 
-                        else if (strNext == "IssueDate" && strMarcar.Contains("FECH"))
+                        else if (strNext == "IssueDate" && strText.Contains("FECH"))
                         {
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_IssueDate;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_IssueDate;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "ExpirationDate";
 
                             }
                         }
-                        else if (strNext == "ExpirationDate" && strMarcar.Contains("EXP"))
+                        else if (strNext == "ExpirationDate" && strText.Contains("EXP"))
                         {
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_ExpireDate;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_ExpireDate;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "LicenseNumber";
 
                             }
                         }
-                        else if (strNext == "LicenseNumber" && strMarcar.Contains("LICE"))
+                        else if (strNext == "LicenseNumber" && strText.Contains("LICE"))
                         {
 
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_License_Number;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_License_Number;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = FieldLabel_Category;
 
                             }
                         }
-                        else if (strMarcar.Count(char.IsDigit) > 9)
+                        else if (strText.Count(char.IsDigit) > 9)
                         {
-                            strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                            if (strMarcar == string.Empty)
+                            strText = OCRRawDataFields[i].Text;
+                            strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                            if (strText == string.Empty)
                             {
                                 continue;
                             }
 
-                            me.Label = FieldLabel_License_Number;
-                            me.Text = strMarcar;
-                            me.Score = OCRRawDataFields[i].Score;
-                            me.Aoi = OCRRawDataFields[i].Aoi;
-                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+                            sField.Label = FieldLabel_License_Number;
+                            sField.Text = strText;
+                            sField.Score = OCRRawDataFields[i].Score;
+                            sField.Aoi = OCRRawDataFields[i].Aoi;
+                            sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
                             strNext = FieldLabel_Category;
 
@@ -2345,25 +2344,25 @@ namespace PrineDor.SDK.Document
 
 
 
-                        else if (strNext == FieldLabel_Category && strMarcar.Contains("CATE"))
+                        else if (strNext == FieldLabel_Category && strText.Contains("CATE"))
                         {
 
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_Category;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_Category;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "--";
 
@@ -2380,10 +2379,10 @@ namespace PrineDor.SDK.Document
 
                     foreach (var field in OCRRawDataFields)
                     {
-                        SOCRField me = new SOCRField();
+                        SOCRField sField = new SOCRField();
 
-                        string strMarcar = field.Text;
-                        if (strMarcar.Contains("FIRM") && strMarcar.Contains("CED"))
+                        string strText = field.Text;
+                        if (strText.Contains("FIRM") && strText.Contains("CED"))
                         {
                             bSignatureFound = true;
                             break;
@@ -2402,61 +2401,61 @@ namespace PrineDor.SDK.Document
                     {
                         if (field.Text.Length == 1) continue;
 
-                        SOCRField me = new SOCRField();
+                        SOCRField sField = new SOCRField();
 
-                        string strMarcar = field.Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                        if (strMarcar == string.Empty)
+                        string strText = field.Text;
+                        strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                        if (strText == string.Empty)
                         {
                             continue;
                         }
-                        if (strMarcar.Contains("IDENT") && strMarcar.Contains("CEDU"))
+                        if (strText.Contains("IDENT") && strText.Contains("CEDU"))
                         {
 
-                            me.Label = FieldLabel_CardType;
+                            sField.Label = FieldLabel_CardType;
 
-                            me.Text = "IDENTIFICACION Y CEDULACION";
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
-                            sDocumentInfo.Fields.Add(me);
+                            sField.Text = "IDENTIFICACION Y CEDULACION";
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(sField);
                             continue;
 
                         }
 
-                        if (strMarcar.Count(char.IsDigit) > 5)
+                        if (strText.Count(char.IsDigit) > 5)
                         {
-                            if (strMarcar.Contains("8."))
+                            if (strText.Contains("8."))
                             {
-                                strMarcar = strMarcar.Replace("8.", "");
+                                strText = strText.Replace("8.", "");
 
                             }
-                            if (strMarcar.Contains("N."))
+                            if (strText.Contains("N."))
                             {
-                                strMarcar = strMarcar.Replace("N.", "");
+                                strText = strText.Replace("N.", "");
 
                             }
 
                             bool bDash = false;
-                            if (strMarcar.Contains("-"))
+                            if (strText.Contains("-"))
                             {
                                 bDash = true;
                             }
-                            strMarcar = System.Text.RegularExpressions.Regex.Replace(strMarcar, @"\D", "");
-                            if (strMarcar.Length == 10)
+                            strText = System.Text.RegularExpressions.Regex.Replace(strText, @"\D", "");
+                            if (strText.Length == 10)
                             {
 
                                 if (bDash == true)
                                 {
-                                    strMarcar = strMarcar.Insert(9, "-");
+                                    strText = strText.Insert(9, "-");
                                 }
 
-                                me.Label = FieldLabel_ID_Number;
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
-                                sDocumentInfo.Fields.Add(me);
+                                sField.Label = FieldLabel_ID_Number;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(sField);
                                 continue;
 
                             }
@@ -2466,21 +2465,21 @@ namespace PrineDor.SDK.Document
                         {
 
 
-                            if (strMarcar.Contains("CIUDADAN"))
+                            if (strText.Contains("CIUDADAN"))
                             {
 
 
-                                me.Label = FieldLabel_Type;
+                                sField.Label = FieldLabel_Type;
 
-                                me.Text = "CIUDADANiA";
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
-                                sDocumentInfo.Fields.Add(me);
+                                sField.Text = "CIUDADANiA";
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(sField);
                                 continue;
                             }
 
-                            if (strMarcar.Contains("APELLIDO") && strMarcar.Contains("NOMBRES"))
+                            if (strText.Contains("APELLIDO") && strText.Contains("NOMBRES"))
                             {
                                 strNext = "LastNameNext";
                                 continue;
@@ -2492,33 +2491,33 @@ namespace PrineDor.SDK.Document
                         if (strNext == "LastNameNext")
                         {
 
-                            me.Label = FieldLabel_Last_Name;
+                            sField.Label = FieldLabel_Last_Name;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
-                            sDocumentInfo.Fields.Add(me);
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(sField);
 
-                            strNext = "FirtNameNext";
+                            strNext = "FirstNameNext";
                             continue;
                         }
-                        if (strNext == "FirtNameNext")
+                        if (strNext == "FirstNameNext")
                         {
-                            me.Label = FieldLabel_First_Name;
+                            sField.Label = FieldLabel_First_Name;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
                             strNext = "NamesDone";
                             continue;
                         }
                         if (strNext == "NamesDone")
                         {
-                            if (strMarcar.Contains("LUGA") && strMarcar.Contains("IMIENTO"))
+                            if (strText.Contains("LUGA") && strText.Contains("IMIENTO"))
                             {
                                 strNext = "PlaceOfBirth";
 
@@ -2531,40 +2530,40 @@ namespace PrineDor.SDK.Document
                         }
                         if (strNext == "PlaceOfBirth")
                         {
-                            me.Label = FieldLabel_POB;
+                            sField.Label = FieldLabel_POB;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
                             strNext = "PlaceOfBirth2";
                             continue;
                         }
                         if (strNext == "PlaceOfBirth2")
                         {
-                            me.Label = FieldLabel_POB2;
+                            sField.Label = FieldLabel_POB2;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
                             strNext = "PlaceOfVoting";
                             continue;
                         }
 
                         if (strNext == "PlaceOfVoting")
                         {
-                            me.Label = FieldLabel_Place_Of_Voting;
+                            sField.Label = FieldLabel_Place_Of_Voting;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
-                            sDocumentInfo.Fields.Add(me);
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
+                            sDocumentInfo.Fields.Add(sField);
 
                             strNext = "Dob";
                             continue;
@@ -2572,18 +2571,18 @@ namespace PrineDor.SDK.Document
                         if (strNext == "Dob")
                         {
 
-                            strMarcar = System.Text.RegularExpressions.Regex.Replace(strMarcar, @"\D", "");
-                            if (strMarcar.Length == 8)
+                            strText = System.Text.RegularExpressions.Regex.Replace(strText, @"\D", "");
+                            if (strText.Length == 8)
                             {
-                                strMarcar = strMarcar.Insert(4, "-").Insert(7, "-");
-                                me.Label = FieldLabel_DOB;
+                                strText = strText.Insert(4, "-").Insert(7, "-");
+                                sField.Label = FieldLabel_DOB;
 
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 strNext = FieldLabel_Nationality;
                                 continue;
                             }
@@ -2591,17 +2590,17 @@ namespace PrineDor.SDK.Document
                         }
                         if (strNext == FieldLabel_Nationality)
                         {
-                            if (strMarcar.Contains("NACIONALIDAD"))
+                            if (strText.Contains("NACIONALIDAD"))
                             {
-                                strMarcar = strMarcar.Replace("NACIONALIDAD", "");
-                                me.Label = FieldLabel_Nationality;
+                                strText = strText.Replace("NACIONALIDAD", "");
+                                sField.Label = FieldLabel_Nationality;
 
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
                                 strNext = FieldLabel_Sex;
                                 continue;
                             }
@@ -2609,16 +2608,16 @@ namespace PrineDor.SDK.Document
                         }
                         if (strNext == FieldLabel_Sex)
                         {
-                            if (strMarcar.Contains("SEXO"))
+                            if (strText.Contains("SEXO"))
                             {
-                                strMarcar = strMarcar.Replace("SEXO", "");
-                                me.Label = FieldLabel_Sex;
+                                strText = strText.Replace("SEXO", "");
+                                sField.Label = FieldLabel_Sex;
 
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
-                                sDocumentInfo.Fields.Add(me);
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = FieldLabel_Status;
                                 continue;
@@ -2629,17 +2628,17 @@ namespace PrineDor.SDK.Document
 
                         if (strNext == FieldLabel_Status)
                         {
-                            if (strMarcar.Contains("ESTADO") && strMarcar.Contains("CIVIL"))
+                            if (strText.Contains("ESTADO") && strText.Contains("CIVIL"))
                             {
-                                strMarcar = strMarcar.Replace("ESTADO CIVIL", "");
+                                strText = strText.Replace("ESTADO CIVIL", "");
 
-                                me.Label = FieldLabel_Status;
+                                sField.Label = FieldLabel_Status;
 
-                                me.Text = strMarcar;
-                                me.Score = field.Score;
-                                me.Aoi = field.Aoi;
-                                me.FieldSource = field.FieldSource;
-                                sDocumentInfo.Fields.Add(me);
+                                sField.Text = strText;
+                                sField.Score = field.Score;
+                                sField.Aoi = field.Aoi;
+                                sField.FieldSource = field.FieldSource;
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "Status1";
                                 continue;
@@ -2649,18 +2648,18 @@ namespace PrineDor.SDK.Document
                         if (strNext == "Status1")
                         {
 
-                            if (strMarcar.Contains("FIRM"))
+                            if (strText.Contains("FIRM"))
                             {
                                 continue;
                             }
-                            me.Label = FieldLabel_Status1;
+                            sField.Label = FieldLabel_Status1;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
 
                             strNext = "Status2";
@@ -2668,18 +2667,18 @@ namespace PrineDor.SDK.Document
                         }
                         if (strNext == "Status2")
                         {
-                            if (strMarcar.Contains("FIRM"))
+                            if (strText.Contains("FIRM"))
                             {
                                 continue;
                             }
-                            me.Label = FieldLabel_Status2;
+                            sField.Label = FieldLabel_Status2;
 
-                            me.Text = strMarcar;
-                            me.Score = field.Score;
-                            me.Aoi = field.Aoi;
-                            me.FieldSource = field.FieldSource;
+                            sField.Text = strText;
+                            sField.Score = field.Score;
+                            sField.Aoi = field.Aoi;
+                            sField.FieldSource = field.FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
                         }
 
@@ -2701,8 +2700,8 @@ namespace PrineDor.SDK.Document
                     for (int i = 0; i < OCRRawDataFields.Length; i++)
                     {
 
-                        string strMarcar = OCRRawDataFields[i].Text;
-                        if (strMarcar.Contains("CEDULA"))
+                        string strText = OCRRawDataFields[i].Text;
+                        if (strText.Contains("CEDULA"))
                         {
                             dif = OCRRawDataFields[i].Aoi.X + 15;
                             dif2 = OCRRawDataFields[i].Aoi.Y + 285;
@@ -2720,81 +2719,81 @@ namespace PrineDor.SDK.Document
 
                     for (int i = 0; i < OCRRawDataFields.Length; i++)
                     {
-                        SOCRField me = new SOCRField();
-                        string strMarcar = OCRRawDataFields[i].Text;
-                        strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                        if (strMarcar == string.Empty)
+                        SOCRField sField = new SOCRField();
+                        string strText = OCRRawDataFields[i].Text;
+                        strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                        if (strText == string.Empty)
                         {
                             continue;
                         }
 
-                        if (strNext == "" && strMarcar.Contains("APELLIDO"))
+                        if (strNext == "" && strText.Contains("APELLIDO"))
                         {
                             if (i + 2 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 1].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_Last_Name;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 1].Score;
-                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                sField.Label = FieldLabel_Last_Name;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 1].Score;
+                                sField.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 1].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
 
-                                me = new SOCRField();
+                                sField = new SOCRField();
 
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_Last_Name2;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_Last_Name2;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "FirstName";
 
                             }
                         }
-                        else if (strNext == "FirstName" && strMarcar.Contains("NOMBRE"))
+                        else if (strNext == "FirstName" && strText.Contains("NOMBRE"))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 for (int x = i + 1; x < OCRRawDataFields.Length; x++)
                                 {
-                                    strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                    if (strMarcar == string.Empty)
+                                    strText = OCRRawDataFields[x].Text;
+                                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                    if (strText == string.Empty)
                                     {
                                         continue;
                                     }
-                                    me.Label = FieldLabel_First_Name;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[x].Score;
-                                    me.Aoi = OCRRawDataFields[x].Aoi;
-                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                    sField.Label = FieldLabel_First_Name;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[x].Score;
+                                    sField.Aoi = OCRRawDataFields[x].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
 
                                     strNext = FieldLabel_Nationality;
                                     break;
                                 }
                             }
                         }
-                        else if (strNext == FieldLabel_Nationality && strMarcar.Contains("NACIONAL"))
+                        else if (strNext == FieldLabel_Nationality && strText.Contains("NACIONAL"))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
@@ -2802,189 +2801,189 @@ namespace PrineDor.SDK.Document
                                 {
 
 
-                                    strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                    if (strMarcar == string.Empty)
+                                    strText = OCRRawDataFields[x].Text;
+                                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                    if (strText == string.Empty)
                                     {
                                         continue;
                                     }
-                                    me.Label = FieldLabel_Nationality;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[x].Score;
-                                    me.Aoi = OCRRawDataFields[x].Aoi;
-                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                    sField.Label = FieldLabel_Nationality;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[x].Score;
+                                    sField.Aoi = OCRRawDataFields[x].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
 
                                     strNext = FieldLabel_Sex;
                                     break;
                                 }
                             }
                         }
-                        else if (strNext == FieldLabel_Sex && strMarcar.Contains("SEX"))
+                        else if (strNext == FieldLabel_Sex && strText.Contains("SEX"))
                         {
 
                             if (i + 3 < OCRRawDataFields.Length)
                             {
                                 for (int x = i + 1; x < OCRRawDataFields.Length; x++)
                                 {
-                                    strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                    if (strMarcar == string.Empty || strMarcar.Contains("FECHA") || strMarcar.Count(char.IsDigit) > 4)
+                                    strText = OCRRawDataFields[x].Text;
+                                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                    if (strText == string.Empty || strText.Contains("FECHA") || strText.Count(char.IsDigit) > 4)
                                     {
                                         continue;
                                     }
-                                    me.Label = FieldLabel_Sex;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[x].Score;
-                                    me.Aoi = OCRRawDataFields[x].Aoi;
-                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                    sField.Label = FieldLabel_Sex;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[x].Score;
+                                    sField.Aoi = OCRRawDataFields[x].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
 
                                     strNext = "DateOfBirth";
                                     break;
                                 }
                             }
                         }
-                        else if (strNext == "DateOfBirth" && (strMarcar.Contains("FECH") || strMarcar.Contains("NACIM")))
+                        else if (strNext == "DateOfBirth" && (strText.Contains("FECH") || strText.Contains("NACIM")))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
                                 for (int x = i + 1; x < OCRRawDataFields.Length; x++)
                                 {
 
-                                    strMarcar = OCRRawDataFields[x].Text;
-                                    strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                    if (strMarcar == string.Empty || strMarcar.Count(char.IsDigit) <= 4)
+                                    strText = OCRRawDataFields[x].Text;
+                                    strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                    if (strText == string.Empty || strText.Count(char.IsDigit) <= 4)
                                     {
                                         continue;
                                     }
-                                    me.Label = FieldLabel_DOB;
-                                    me.Text = strMarcar;
-                                    me.Score = OCRRawDataFields[x].Score;
-                                    me.Aoi = OCRRawDataFields[x].Aoi;
-                                    me.FieldSource = OCRRawDataFields[x].FieldSource;
+                                    sField.Label = FieldLabel_DOB;
+                                    sField.Text = strText;
+                                    sField.Score = OCRRawDataFields[x].Score;
+                                    sField.Aoi = OCRRawDataFields[x].Aoi;
+                                    sField.FieldSource = OCRRawDataFields[x].FieldSource;
 
-                                    sDocumentInfo.Fields.Add(me);
+                                    sDocumentInfo.Fields.Add(sField);
                                     strNext = "PlaceOfBirth";
                                     break;
                                 }
                             }
                         }
-                        else if (strNext == "PlaceOfBirth" && strMarcar.Contains("LUGAR"))
+                        else if (strNext == "PlaceOfBirth" && strText.Contains("LUGAR"))
                         {
                             if (i + 4 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 2].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 2].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
 
-                                me.Label = FieldLabel_POB;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 2].Score;
-                                me.Aoi = OCRRawDataFields[i + 2].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 2].FieldSource;
+                                sField.Label = FieldLabel_POB;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 2].Score;
+                                sField.Aoi = OCRRawDataFields[i + 2].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 2].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
-                                me = new SOCRField();
+                                sField = new SOCRField();
 
-                                strMarcar = OCRRawDataFields[i + 4].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 4].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
-                                me.Label = FieldLabel_POB2;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 4].Score;
-                                me.Aoi = OCRRawDataFields[i + 4].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 4].FieldSource;
+                                sField.Label = FieldLabel_POB2;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 4].Score;
+                                sField.Aoi = OCRRawDataFields[i + 4].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 4].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "DocumentNumber";
 
                             }
                         }
 
-                        else if (strNext == "DocumentNumber" && (strMarcar.Contains("DOCUMENT") || strMarcar.Count(char.IsDigit) > 8))
+                        else if (strNext == "DocumentNumber" && (strText.Contains("DOCUMENT") || strText.Count(char.IsDigit) > 8))
                         {
                             int add = 2;
-                            if (strMarcar.Count(char.IsDigit) > 8)
+                            if (strText.Count(char.IsDigit) > 8)
                             {
                                 add = 0;
                             }
                             if (i + add < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + add].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + add].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_DOC_Number;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + add].Score;
-                                me.Aoi = OCRRawDataFields[i + add].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + add].FieldSource;
+                                sField.Label = FieldLabel_DOC_Number;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + add].Score;
+                                sField.Aoi = OCRRawDataFields[i + add].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + add].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = "ExpireDate";
 
                             }
                         }
-                        else if (strNext == "ExpireDate" && strMarcar.Contains("VENCIMIENTO"))
+                        else if (strNext == "ExpireDate" && strText.Contains("VENCIMIENTO"))
                         {
                             if (i + 1 < OCRRawDataFields.Length)
                             {
-                                strMarcar = OCRRawDataFields[i + 1].Text;
-                                strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                                if (strMarcar == string.Empty)
+                                strText = OCRRawDataFields[i + 1].Text;
+                                strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                                if (strText == string.Empty)
                                 {
                                     continue;
                                 }
 
-                                me.Label = FieldLabel_ExpireDate;
-                                me.Text = strMarcar;
-                                me.Score = OCRRawDataFields[i + 1].Score;
-                                me.Aoi = OCRRawDataFields[i + 1].Aoi;
-                                me.FieldSource = OCRRawDataFields[i + 1].FieldSource;
+                                sField.Label = FieldLabel_ExpireDate;
+                                sField.Text = strText;
+                                sField.Score = OCRRawDataFields[i + 1].Score;
+                                sField.Aoi = OCRRawDataFields[i + 1].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + 1].FieldSource;
 
-                                sDocumentInfo.Fields.Add(me);
+                                sDocumentInfo.Fields.Add(sField);
 
                                 strNext = FieldLabel_ID_Number;
 
                             }
                         }
 
-                        else if (strNext == FieldLabel_ID_Number && strMarcar.Contains("NUI"))
+                        else if (strNext == FieldLabel_ID_Number && strText.Contains("NUI"))
                         {
 
-                            strMarcar = OCRRawDataFields[i].Text;
-                            strMarcar = Regex.Replace(strMarcar, @"[^\p{L}0-9\s@#\-.+,/]", "");
-                            strMarcar = strMarcar.Replace("NUI", "");
-                            strMarcar = strMarcar.Replace(".", "");
+                            strText = OCRRawDataFields[i].Text;
+                            strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
+                            strText = strText.Replace("NUI", "");
+                            strText = strText.Replace(".", "");
 
-                            if (strMarcar == string.Empty)
+                            if (strText == string.Empty)
                             {
                                 continue;
                             }
 
-                            me.Label = FieldLabel_ID_Number;
-                            me.Text = strMarcar;
-                            me.Score = OCRRawDataFields[i].Score;
-                            me.Aoi = OCRRawDataFields[i].Aoi;
-                            me.FieldSource = OCRRawDataFields[i].FieldSource;
+                            sField.Label = FieldLabel_ID_Number;
+                            sField.Text = strText;
+                            sField.Score = OCRRawDataFields[i].Score;
+                            sField.Aoi = OCRRawDataFields[i].Aoi;
+                            sField.FieldSource = OCRRawDataFields[i].FieldSource;
 
-                            sDocumentInfo.Fields.Add(me);
+                            sDocumentInfo.Fields.Add(sField);
 
                             break;
 

@@ -12,9 +12,9 @@ namespace PrineDor.SDK.OCR
     public class COCRLib
     {
         ScanDeviceLib mScanDevice;
-        public COCRLib(ScanDeviceLib hwnd)
+        public COCRLib(ScanDeviceLib scanDevice)
         {
-            mScanDevice = hwnd;
+            mScanDevice = scanDevice;
         }
         public Image ResizeImage(Image image, int newWidth, int newHeight)
         {
@@ -76,9 +76,8 @@ namespace PrineDor.SDK.OCR
                     System.IO.File.Delete(strTmpImage);
                 }
                 Bitmap loadedImage = new Bitmap(new MemoryStream(imageByte));
-                OCRResult ocrResult = new OCRResult();
                 using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
-                ocrResult = engine.DetectText(loadedImage);
+                OCRResult ocrResult = engine.DetectText(loadedImage);
                 loadedImage.Dispose();
                 if (ocrResult != null)
                 {
@@ -105,15 +104,15 @@ namespace PrineDor.SDK.OCR
         public string ExtractTextFromGliph(string strFile, string strFieldName, int x, int y, int w, int h, int nThreshHold)
         {
             string strData = "";
-            string strNewFile = strFile;
+            string strNewFile;
             FileSystemInfo fi = new FileInfo(strFile);
-            string TmpgliphFile = Path.GetTempPath() + strFieldName + fi.Extension;
-            strNewFile = CropImage(strFile, TmpgliphFile, x, y, w, h) ? TmpgliphFile : "";
+            string strTmpGliphFile = Path.GetTempPath() + strFieldName + fi.Extension;
+            strNewFile = CropImage(strFile, strTmpGliphFile, x, y, w, h) ? strTmpGliphFile : "";
             if (nThreshHold > 0)
             {
                 if (strNewFile != "")
                 {
-                    strNewFile = ConvertToBW(TmpgliphFile, nThreshHold);
+                    strNewFile = ConvertToBW(strTmpGliphFile, nThreshHold);
                 }
             }
 
@@ -123,16 +122,14 @@ namespace PrineDor.SDK.OCR
                 Bitmap loadedImage = new Bitmap(new MemoryStream(imageByte));
                 OCRModelConfig paddleOCR = null;
                 OCRParameter OCRPara = new OCRParameter();
-                OCRResult ocrResult = new OCRResult();
                 using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
-                ocrResult = engine.DetectText(loadedImage);
+                OCRResult ocrResult = engine.DetectText(loadedImage);
                 strData = ocrResult.Text;
                 if (strData == "")
                 {
-                    imageByte = System.IO.File.ReadAllBytes(TmpgliphFile);
+                    imageByte = System.IO.File.ReadAllBytes(strTmpGliphFile);
                     loadedImage.Dispose();
                     loadedImage = new Bitmap(new MemoryStream(imageByte));
-                    ocrResult = new OCRResult();
                     ocrResult = engine.DetectText(loadedImage);
                     strData = ocrResult.Text;
                 }
@@ -144,9 +141,9 @@ namespace PrineDor.SDK.OCR
                     System.IO.File.Delete(strNewFile);
                 }
 
-                if (System.IO.File.Exists(TmpgliphFile))
+                if (System.IO.File.Exists(strTmpGliphFile))
                 {
-                    System.IO.File.Delete(TmpgliphFile);
+                    System.IO.File.Delete(strTmpGliphFile);
                 }
             }
             return strData;
@@ -154,8 +151,7 @@ namespace PrineDor.SDK.OCR
 
         static ImageCodecInfo GetEncoderInfo(string mimeType)
         {
-            ImageCodecInfo[] encoders;
-            encoders = ImageCodecInfo.GetImageEncoders();
+            ImageCodecInfo[] encoders = ImageCodecInfo.GetImageEncoders();
             for (int j = 0; j < encoders.Length; ++j)
             {
                 if (encoders[j].MimeType == mimeType)
@@ -163,7 +159,7 @@ namespace PrineDor.SDK.OCR
             }
             return null;
         }
-        private bool CropImage(string strFileName, string strDstIamgeName, int p_x, int p_y, int p_w, int p_h)
+        private bool CropImage(string strFileName, string strDstImageName, int p_x, int p_y, int p_w, int p_h)
         {
             bool ret;
             Encoder ParamEncode = Encoder.ColorDepth;
@@ -182,10 +178,8 @@ namespace PrineDor.SDK.OCR
                     EncoderParameter encoderParam = new EncoderParameter(ParamEncode, 24L);
                     encoderParams.Param[0] = encoderParam;
                     CloneBitmap.SetResolution(300.0f, 300.0f);
-                    CloneBitmap.Save(strDstIamgeName, jpgEncoder, encoderParams);
+                    CloneBitmap.Save(strDstImageName, jpgEncoder, encoderParams);
 
-                    InStream.Close();
-                    InStream.Dispose();
                     SrcImage.Dispose();//释放
                     InBitmap.Dispose();
                     CloneBitmap.Dispose();
