@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using TORRADOR.Readers.Interop;
 using Microsoft.Win32;
 
 namespace TORRADOR.Readers
@@ -12,22 +13,22 @@ namespace TORRADOR.Readers
 
         public int KeyIdentifierLen;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.DGC_CWT_VERSION_LEN)]
         public string Version;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.DGC_CWT_KID_LEN)]
         public byte[] KeyIdentifier;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.DGC_CWT_ISSUER_LEN)]
         public string Issuer;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.DGC_CWT_TIMESTAMP_LEN)]
         public string IssueTime;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.DGC_CWT_TIMESTAMP_LEN)]
         public string ExpiryTime;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2000)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.DGC_CWT_HCERT_LEN)]
         public string HealthCertificate;
 
         [MarshalAs(UnmanagedType.I1)]
@@ -50,18 +51,18 @@ namespace TORRADOR.Readers
 
         public int Version;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string IssuingCountry;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
         public string SignatureAlgorithm;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4000)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNC_CERT_LEN)]
         public byte[] SignerCertificate;
 
         public int SignerCertificateLen;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1000)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNC_SIG_LEN)]
         public byte[] SignatureValue;
 
         public int SignatureValueLen;
@@ -76,71 +77,71 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNC_ProofOfRecovery
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_UVCI_LEN)]
         public string URCI;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string CertificateValidFrom;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string CertificateValidUntil;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_NAME_LEN)]
         public string Name;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfBirth;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string DocType;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 25)]
         public string DocNum;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string CountryTestAdministered;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfFirstPositiveTest;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNC_ProofOfTest
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_UVCI_LEN)]
         public string UTCI;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_NAME_LEN)]
         public string Name;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfBirth;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string DocType;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 25)]
         public string DocNum;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_NAME_LEN)]
         public string ProviderName;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string CountryTestAdministered;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string ProviderPhone;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 100)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_EMAIL_LEN)]
         public string ProviderEmail;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_ADDRESS_LEN)]
         public string ProviderAddress;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_TIMESTAMP_LEN)]
         public string SampleCollectionTime;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_TIMESTAMP_LEN)]
         public string ReportIssuanceTime;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
@@ -158,44 +159,44 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNC_ProofOfVaccination
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_UVCI_LEN)]
         public string UVCI;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string CertificateValidFrom;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string CertificateValidUntil;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_NAME_LEN)]
         public string Name;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfBirth;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
         public string TravelDocumentNumber;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 25)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_ADDITIONAL_IDENTIFIER_LEN)]
         public string AdditionalIdentifier;
 
         public char Sex;
 
         public int NumVaccinationEvents;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNC_MAX_VACCINATION_EVENTS)]
         public eDV_VDSNC_VaccinationEvent_WHO[] VaccinationEvents;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNC_VaccinationEventDetails_WHO
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfVaccination;
 
         public int DoseNumber;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_THREE_LETTER_CODE_LEN)]
         public string CountryAdministered;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
@@ -204,31 +205,31 @@ namespace TORRADOR.Readers
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string BatchNumber;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_DATE_LEN)]
         public string DateOfNextDose;
     };
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNC_VaccinationEvent_WHO
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 7)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_EXT_CODE_LEN)]
         public string VaccineOrProphylaxis;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_GROUP_CODE_LEN)]
         public string VaccineProduct;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_GROUP_CODE_LEN)]
         public string VaccineManufacturer;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_GROUP_CODE_LEN)]
         public string VaccineMarketAuthorizationHolder;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 7)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNC_EXT_CODE_LEN)]
         public string TargetedDiseaseOrAgent;
 
         public int NumVaccinationDetails;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNC_MAX_VACCINATION_EVENT_DETAILS)]
         public eDV_VDSNC_VaccinationEventDetails_WHO[] VaccinationDetails;
     }
 
@@ -239,7 +240,7 @@ namespace TORRADOR.Readers
 
         public int SignatureLen;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 500)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNE_SIG_LEN)]
         public byte[] Signature;
 
         public eDV_VDSNE_Visa Visa;
@@ -250,16 +251,16 @@ namespace TORRADOR.Readers
     {
         public byte Version;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_THREE_LETTER_CODE_LEN)]
         public string IssuingCountry;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 3)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_TWO_LETTER_CODE_LEN)]
         public string SignerCountryCode;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 3)]
         public string SignerCommonName;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_CERT_REF_LEN)]
         public string SignerCertRef;
 
         public uint DocumentIssueDate;
@@ -274,10 +275,10 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_VDSNE_Visa
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 100)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_MAX_CODELINE_LENGTH)]
         public string MRZA;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 100)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_MAX_CODELINE_LENGTH)]
         public string MRZB;
 
         public byte NumberOfEntries;
@@ -288,17 +289,17 @@ namespace TORRADOR.Readers
 
         public byte DurationOfStayYears;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.VDSNE_PASSPORT_NUM_LEN)]
         public string PassportNumber;
 
         public int VisaTypeLen;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNE_VISA_TYPE_LEN)]
         public byte[] VisaType;
 
         public int AdditionalFeatureLen;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 254)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.VDSNE_ADDITIONAL_FEATURE_LEN)]
         public byte[] AdditionalFeature;
     }
 
@@ -389,10 +390,10 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_mDLData
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string FamilyName;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string GivenName;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
@@ -404,29 +405,29 @@ namespace TORRADOR.Readers
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
         public string ExpiryDate;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COUNTRY_CODE_LEN)]
         public string IssuingCountry;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string IssuingAuthority;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string DocumentNumber;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50000)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.MDL_PHOTO_LEN)]
         public byte[] Photo;
 
         public int PhotoLen;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.MDL_MAX_DRIVING_PRIVILEGES)]
         public eDV_mDLDrivingPrivileges[] DrivingPrivileges;
 
         public int DrivingPrivilegesCount;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COUNTRY_SIGN_LEN)]
         public string UnDistinguishedSign;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string AdminNumber;
 
         public int Sex;
@@ -435,16 +436,16 @@ namespace TORRADOR.Readers
 
         public int Weight;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COLOR_LEN)]
         public string EyeColor;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COLOR_LEN)]
         public string HairColor;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string BirthPlace;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string ResidentAddress;
 
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 30)]
@@ -458,28 +459,28 @@ namespace TORRADOR.Readers
 
         public eDV_RequestAgeOverNNResult AgeOverNNValue2Result;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_JURISDICTION_CODE_LEN)]
         public string IssuingJurisdiction;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COUNTRY_CODE_LEN)]
         public string Nationality;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string ResidentCity;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string ResidentState;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 200)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_LEN)]
         public string ResidentPostalCode;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 5)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_COUNTRY_CODE_LEN)]
         public string ResidentCountry;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_UTF8_LEN)]
         public string FamilyNameNationalCharacter;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 400)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_TEXT_UTF8_LEN)]
         public string GivenNameNationalCharacter;
 
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50000)]
@@ -627,7 +628,7 @@ namespace TORRADOR.Readers
         
         public int DataLength;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.MAX_MDL_DEVICE_ENGAGEMENT_LENGTH)]
         public byte[] Data;
     }
 
@@ -649,18 +650,18 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_mDLDrivingPrivileges
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_CATEGORY_TEXT_LENGTH)]
         public string Category;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_DATE_LEN)]
         public string DateOfIssue;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 15)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_DATE_LEN)]
         public string DateOfExpiry;
 
         public int CodeCount;
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 30)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.MDL_MAX_CATEGORY_CODES)]
         public eDV_mDLVehicleCategory[] Codes;
     };
 
@@ -691,13 +692,13 @@ namespace TORRADOR.Readers
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct eDV_mDLVehicleCategory
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_CATEGORY_TEXT_LENGTH)]
         public string Code;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_CATEGORY_TEXT_LENGTH)]
         public string Sign;
 
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MDL_CATEGORY_VALUE_LENGTH)]
         public string Value;
     }
 }

@@ -2,6 +2,7 @@ namespace TORRADOR.Readers.FullPage
 {
 	using System;
 	using System.Runtime.InteropServices;
+	using TORRADOR.Readers.Interop;
 
 	// Enums
 	public enum TORRADORReaderLoggingStrategy
@@ -401,7 +402,7 @@ namespace TORRADOR.Readers.FullPage
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASValidityPeriodChoice
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=9)] public char[] ExpiryDate;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_DATE_FIELD_LENGTH)] public char[] ExpiryDate;
 		public EIDASPeriodRange PeriodRange;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
@@ -413,16 +414,16 @@ namespace TORRADOR.Readers.FullPage
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASPlace
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=100)] public char[] Street;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] public char[] City;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] public char[] State;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=4)] public char[] Country;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=20)] public char[] ZipCode;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_STREET_FIELD_LENGTH)] public char[] Street;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_CITY_FIELD_LENGTH)] public char[] City;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_STATE_FIELD_LENGTH)] public char[] State;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_COUNTRY_FIELD_LENGTH)] public char[] Country;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_ZIPCODE_FIELD_LENGTH)] public char[] ZipCode;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASIssuingEntityChoice
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] public char[] IssuingState;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_STATE_FIELD_LENGTH)] public char[] IssuingState;
 		public EIDASPlace IssuingPlace;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
@@ -446,21 +447,21 @@ namespace TORRADOR.Readers.FullPage
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASPeriodRange
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=9)] public char[] ExpiryDate;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=9)] public char[] IssuanceDate;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_DATE_FIELD_LENGTH)] public char[] ExpiryDate;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_DATE_FIELD_LENGTH)] public char[] IssuanceDate;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASGeneralPlaceChoice
 	{
 		public EIDASPlace StructuredPlace;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] FreeTextPlace;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] NoPlaceInfo;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_MAX_TEXT_LENGTH)] public char[] FreeTextPlace;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_MAX_TEXT_LENGTH)] public char[] NoPlaceInfo;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASMultiplePlaces
 	{
 		public Int32 Count;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=10)] public EIDASGeneralPlace[] Residences;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EIDAS_MAX_RESIDENCE_COUNT)] public EIDASGeneralPlace[] Residences;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EIDASGeneralPlace
@@ -471,32 +472,32 @@ namespace TORRADOR.Readers.FullPage
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EDLDataGroup1Data
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] TypeApprovalNumber;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] TypeApprovalNumber;
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst=4)] public char[] IssuingCountry;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] FamilyName;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] GivenNames;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] FamilyName;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] GivenNames;
 		public Date DateOfBirth;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] PlaceOfBirth;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] PlaceOfBirth;
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst=4)] public char[] Nationality;
 		public char Gender;
 		public Date DateOfIssue;
 		public Date DateOfExpiry;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] IssuingAuthority;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] AdministrativeNumber;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] LicenseNumber;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] NormalPlaceOfResidence;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] IssuingAuthority;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] AdministrativeNumber;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] LicenseNumber;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] NormalPlaceOfResidence;
 		public Int32 VehicleCategoryCount;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=50)] public EDLVehicleCategory[] VehicleCategories;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_VEHICLE_CATEGORIES)] public EDLVehicleCategory[] VehicleCategories;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct EDLVehicleCategory
 	{
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=10)] public char[] Category;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_CATEGORY_TEXT_LENGTH)] public char[] Category;
 		public Date DateOfIssue;
 		public Date DateOfExpiry;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=10)] public char[] Code;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=10)] public char[] Sign;
-		[MarshalAs(UnmanagedType.ByValArray, SizeConst=200)] public char[] Value;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_CATEGORY_TEXT_LENGTH)] public char[] Code;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_CATEGORY_TEXT_LENGTH)] public char[] Sign;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst=Constants.EDL_MAX_TEXT_LENGTH)] public char[] Value;
 	}
 	[StructLayout(LayoutKind.Sequential, Pack=1)]
 	public struct DocDetectSettings

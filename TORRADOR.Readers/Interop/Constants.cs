@@ -132,7 +132,7 @@ namespace TORRADOR.Readers.Interop
         public const int MDL_CATEGORY_TEXT_LENGTH       = 10;
         public const int MDL_MAX_CATEGORY_CODES         = 30;
         public const int MDL_MAX_DRIVING_PRIVILEGES     = 50;
-        public const int MAX_MDL_DEVICE_ENGAEGEMENT_LENGTH = 1024;
+        public const int MAX_MDL_DEVICE_ENGAGEMENT_LENGTH = 1024;
         public const int MDL_CATEGORY_VALUE_LENGTH = 50;        
         #endregion
     }

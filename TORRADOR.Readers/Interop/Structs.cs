@@ -18,7 +18,7 @@ namespace TORRADOR.Readers.Interop
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     internal struct TextDataExtracted
     {
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.MAX_FIELD_LIST)]
         public ExtractedFieldEntry[] fieldList;
         public int fieldListCount;
     }

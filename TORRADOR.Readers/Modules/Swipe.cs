@@ -567,17 +567,17 @@ namespace TORRADOR.Readers.Modules
             /// <summary>
             /// ATB Block one
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Block1;
             /// <summary>
             /// ATB Block two
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Block2;
             /// <summary>
             /// ATB Block three
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Block3;
         }
 
@@ -764,17 +764,17 @@ namespace TORRADOR.Readers.Modules
             /// <summary>
             /// MSR Track 1 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Track1;
             /// <summary>
             /// MSR Track 2 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Track2;
             /// <summary>
             /// MSR Track 3 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_DATA_FIELD_LENGTH)]
             public string Track3;
         }
 
@@ -932,7 +932,7 @@ namespace TORRADOR.Readers.Modules
             /// <summary>
             /// String for storing PDF417 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2710)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_BARCODE_DATA_FIELD_LENGTH)]
             public string DataField;
         }
 
@@ -944,7 +944,7 @@ namespace TORRADOR.Readers.Modules
             /// <summary>
             /// String for storing Code 128 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2710)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_BARCODE_DATA_FIELD_LENGTH)]
             public string DataField;
         }
 
@@ -956,7 +956,7 @@ namespace TORRADOR.Readers.Modules
             /// <summary>
             /// String for storing Code 39 data
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2710)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MAX_BARCODE_DATA_FIELD_LENGTH)]
             public string DataField;
         }
         #endregion
