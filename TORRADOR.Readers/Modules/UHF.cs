@@ -84,17 +84,16 @@ namespace TORRADOR.Readers.Modules
         public static ErrorCode GetEPC(bool aBlocking, LowLevel.DataDelegate aDataCallback, IntPtr aParam, int aSequenceNumber, WaitHandle aEvent, LowLevel.EventDelegate aEventCallback)
         {
             // Null stays null, so the native layer sees no handler. Every delegate type already
-            // derives from MulticastDelegate, so the as-casts below always succeed for a non-null
-            // argument.
+            // derives from MulticastDelegate, so a non-null argument converts without a cast.
             MulticastDelegate dataDelegate = null;
             MulticastDelegate eventDelegate = null;
             if (aDataCallback != null)
             {
-                dataDelegate = aDataCallback as MulticastDelegate;
+                dataDelegate = aDataCallback;
             }
             if (aEventCallback != null)
             {
-                eventDelegate = aEventCallback as MulticastDelegate;
+                eventDelegate = aEventCallback;
             }
 
             // Stays IntPtr.Zero when no completion event is wanted.
@@ -130,11 +129,11 @@ namespace TORRADOR.Readers.Modules
             MulticastDelegate eventDelegate = null;
             if (aDataCallback != null)
             {
-                dataDelegate = aDataCallback as MulticastDelegate;
+                dataDelegate = aDataCallback;
             }
             if (aEventCallback != null)
             {
-                eventDelegate = aEventCallback as MulticastDelegate;
+                eventDelegate = aEventCallback;
             }
 
             IntPtr pNativeEvent = IntPtr.Zero;
@@ -146,7 +145,7 @@ namespace TORRADOR.Readers.Modules
             // IntPtr.Zero with size 0 means "no UID"; this is what the native call receives when
             // aUID is null or empty.
             IntPtr uidBuffer = IntPtr.Zero;
-            uint aSizeOfUID = 0;
+            uint sizeOfUID = 0;
             // A default GCHandle is unallocated, so the IsAllocated test below skips Free when
             // nothing was pinned.
             GCHandle uidBufferPin = new GCHandle();
@@ -154,15 +153,15 @@ namespace TORRADOR.Readers.Modules
             {
                 // Pinning stops the garbage collector from moving the array while the native code
                 // reads it through the raw address. For a 12-byte UID, the call receives that
-                // address and aSizeOfUID 12.
+                // address and sizeOfUID 12.
                 uidBufferPin = GCHandle.Alloc(aUID, GCHandleType.Pinned);
                 uidBuffer = uidBufferPin.AddrOfPinnedObject();
-                aSizeOfUID = (uint)aUID.Length;
+                sizeOfUID = (uint)aUID.Length;
             }
 
             // The UID address comes after the delegates and event handle, followed by its length
             // in bytes.
-            ErrorCode err = LowLevelAPI.UHFGetTagID(aBlocking, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate, uidBuffer, aSizeOfUID);
+            ErrorCode err = LowLevelAPI.UHFGetTagID(aBlocking, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate, uidBuffer, sizeOfUID);
            
             // The pin lasts only until the native call returns; after that the array may move, so
             // the address is valid to the native side only within the call.
@@ -194,11 +193,11 @@ namespace TORRADOR.Readers.Modules
             MulticastDelegate eventDelegate = null;
             if (aDataCallback != null)
             {
-                dataDelegate = aDataCallback as MulticastDelegate;
+                dataDelegate = aDataCallback;
             }
             if (aEventCallback != null)
             {
-                eventDelegate = aEventCallback as MulticastDelegate;
+                eventDelegate = aEventCallback;
             }
 
             IntPtr pNativeEvent = IntPtr.Zero;
@@ -208,20 +207,20 @@ namespace TORRADOR.Readers.Modules
             }
 
             IntPtr uidBuffer = IntPtr.Zero;
-            uint aSizeOfUID = 0;
+            uint sizeOfUID = 0;
             GCHandle uidBufferPin = new GCHandle();
             // An empty array is treated like null, so no tag filter address is sent.
             if (aUID != null && aUID.Length > 0)
             {
                 uidBufferPin = GCHandle.Alloc(aUID, GCHandleType.Pinned);
                 uidBuffer = uidBufferPin.AddrOfPinnedObject();
-                aSizeOfUID = (uint)aUID.Length;
+                sizeOfUID = (uint)aUID.Length;
             }
 
             // aMemoryBank goes as its int value, for example 1 for MB_EPC or 2 for MB_TID. aOffset
             // and aByteCount are forwarded without any check against the bank size or the UID
             // length.
-            ErrorCode err = LowLevelAPI.UHFGetMemoryBankData(aBlocking, aMemoryBank, aOffset, aByteCount, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate, uidBuffer, aSizeOfUID);
+            ErrorCode err = LowLevelAPI.UHFGetMemoryBankData(aBlocking, aMemoryBank, aOffset, aByteCount, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate, uidBuffer, sizeOfUID);
 
             // Released only after the native call has returned, for the same reason as in
             // GetTagID.
@@ -250,11 +249,11 @@ namespace TORRADOR.Readers.Modules
             MulticastDelegate eventDelegate = null;
             if (aDataCallback != null)
             {
-                dataDelegate = aDataCallback as MulticastDelegate;
+                dataDelegate = aDataCallback;
             }
             if (aEventCallback != null)
             {
-                eventDelegate = aEventCallback as MulticastDelegate;
+                eventDelegate = aEventCallback;
             }
 
             IntPtr pNativeEvent = IntPtr.Zero;
@@ -285,11 +284,11 @@ namespace TORRADOR.Readers.Modules
             MulticastDelegate eventDelegate = null;
             if (aDataCallback != null)
             {
-                dataDelegate = aDataCallback as MulticastDelegate;
+                dataDelegate = aDataCallback;
             }
             if (aEventCallback != null)
             {
-                eventDelegate = aEventCallback as MulticastDelegate;
+                eventDelegate = aEventCallback;
             }
 
             IntPtr pNativeEvent = IntPtr.Zero;
@@ -299,18 +298,18 @@ namespace TORRADOR.Readers.Modules
             }
 
             IntPtr uidBuffer = IntPtr.Zero;
-            uint aSizeOfUID = 0;
+            uint sizeOfUID = 0;
             GCHandle uidBufferPin = new GCHandle();
             if (aUID != null && aUID.Length > 0)
             {
                 uidBufferPin = GCHandle.Alloc(aUID, GCHandleType.Pinned);
                 uidBuffer = uidBufferPin.AddrOfPinnedObject();
-                aSizeOfUID = (uint)aUID.Length;
+                sizeOfUID = (uint)aUID.Length;
             }
 
             // In this native call the UID address and size come before the delegates, unlike
             // UHFGetTagID, where they come last.
-            ErrorCode err = LowLevelAPI.UHFGetMemoryFromMap(aBlocking, uidBuffer, aSizeOfUID, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate);
+            ErrorCode err = LowLevelAPI.UHFGetMemoryFromMap(aBlocking, uidBuffer, sizeOfUID, dataDelegate, aParam, aSequenceNumber, pNativeEvent, eventDelegate);
 
             // The pinned UID is freed once the call returns, whatever error code came back.
             if (uidBufferPin.IsAllocated)
