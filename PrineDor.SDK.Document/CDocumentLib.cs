@@ -1189,21 +1189,21 @@ namespace PrineDor.SDK.Document
 
                 if (sDocumentInfo.DocumentType == eDocumentType.Minor_DL)
                 {
-                    var bb = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(40, 150, 300, 400), BitmapImage.Size);
-                    sDocumentInfo.FaceImage = GetImage(strImage, (int)bb.X, (int)bb.Y, (int)bb.Width, (int)bb.Height);
+                    var faceRect = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(40, 150, 300, 400), BitmapImage.Size);
+                    sDocumentInfo.FaceImage = GetImage(strImage, (int)faceRect.X, (int)faceRect.Y, (int)faceRect.Width, (int)faceRect.Height);
 
-                    var ss = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(35, 555, 310, 60), BitmapImage.Size);
-                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)ss.X, (int)ss.Y, (int)ss.Width, (int)ss.Height);
+                    var signatureRect = ScaleInnerRectangle(new SizeF(647, 1014), new RectangleF(35, 555, 310, 60), BitmapImage.Size);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)signatureRect.X, (int)signatureRect.Y, (int)signatureRect.Width, (int)signatureRect.Height);
                 }
 
                 else
                 {
 
-                    var bb = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(130, 280, 677, 900), BitmapImage.Size);
-                    sDocumentInfo.FaceImage = GetImage(strImage, (int)bb.X, (int)bb.Y, (int)bb.Width, (int)bb.Height);
+                    var faceRect = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(130, 280, 677, 900), BitmapImage.Size);
+                    sDocumentInfo.FaceImage = GetImage(strImage, (int)faceRect.X, (int)faceRect.Y, (int)faceRect.Width, (int)faceRect.Height);
 
-                    var ss = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(70, 1180, 850, 190), BitmapImage.Size);
-                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)ss.X, (int)ss.Y, (int)ss.Width, (int)ss.Height);
+                    var signatureRect = ScaleInnerRectangle(new SizeF(2320, 1465), new RectangleF(70, 1180, 850, 190), BitmapImage.Size);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, (int)signatureRect.X, (int)signatureRect.Y, (int)signatureRect.Width, (int)signatureRect.Height);
                 }
 
                 BitmapImage.Dispose();

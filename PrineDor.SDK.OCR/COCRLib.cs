@@ -63,7 +63,7 @@ namespace PrineDor.SDK.OCR
             mScanDevice.WriteToLog("COCRLib:GetRawDataFields Starts");
             if (mScanDevice.GetIsOCRAllowed())
             {
-                OCRModelConfig paddleOCR = null;
+                OCRModelConfig modelConfig = null;
                 OCRParameter OCRPara = new OCRParameter();
                 int nCount = 0;
                 if (nThreshHold > 0)
@@ -76,7 +76,7 @@ namespace PrineDor.SDK.OCR
                     System.IO.File.Delete(strTmpImage);
                 }
                 Bitmap loadedImage = new Bitmap(new MemoryStream(imageByte));
-                using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
+                using PaddleOCREngine engine = new PaddleOCREngine(modelConfig, OCRPara);
                 OCRResult ocrResult = engine.DetectText(loadedImage);
                 loadedImage.Dispose();
                 if (ocrResult != null)
@@ -120,9 +120,9 @@ namespace PrineDor.SDK.OCR
             {
                 byte[] imageByte = System.IO.File.ReadAllBytes(strNewFile);
                 Bitmap loadedImage = new Bitmap(new MemoryStream(imageByte));
-                OCRModelConfig paddleOCR = null;
+                OCRModelConfig modelConfig = null;
                 OCRParameter OCRPara = new OCRParameter();
-                using PaddleOCREngine engine = new PaddleOCREngine(paddleOCR, OCRPara);
+                using PaddleOCREngine engine = new PaddleOCREngine(modelConfig, OCRPara);
                 OCRResult ocrResult = engine.DetectText(loadedImage);
                 strData = ocrResult.Text;
                 if (strData == "")
