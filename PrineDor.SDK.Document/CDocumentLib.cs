@@ -1757,9 +1757,9 @@ namespace PrineDor.SDK.Document
                                 strText = strText.Replace("3.", "");
                                 if (strText.Contains("/"))
                                 {
-                                    string[] mm = strText.Split('/');
+                                    string[] strDOBAndPOB = strText.Split('/');
                                     sField.Label = FieldLabel_DOB;
-                                    sField.Text = mm[0];
+                                    sField.Text = strDOBAndPOB[0];
                                     sField.Score = field.Score;
                                     sField.Aoi = field.Aoi;
                                     sField.FieldSource = field.FieldSource;
@@ -1769,7 +1769,7 @@ namespace PrineDor.SDK.Document
 
                                     sField = new SOCRField();
                                     sField.Label = FieldLabel_POB;
-                                    sField.Text = mm[1];
+                                    sField.Text = strDOBAndPOB[1];
 
                                     sField.Score = field.Score;
                                     sField.Aoi = field.Aoi;
@@ -2686,15 +2686,15 @@ namespace PrineDor.SDK.Document
                 }
                 else if (sDocumentInfo.DocumentType == eDocumentType.ID && sDocumentInfo.DocumentSubType == "NewID")
                 {
-                    int dif = 95;
-                    int dif2 = 200;
-                    int fw = 590;
-                    int f2h = 775;
+                    int nFaceX = 95;
+                    int nFaceY = 200;
+                    int nFaceWidth = 590;
+                    int nFaceHeight = 775;
 
-                    int rt = 520;
-                    int rt2 = 775;
-                    int rtw = 800;
-                    int rth = 250;
+                    int nSignatureX = 520;
+                    int nSignatureY = 775;
+                    int nSignatureWidth = 800;
+                    int nSignatureHeight = 250;
 
 
                     for (int i = 0; i < OCRRawDataFields.Length; i++)
@@ -2703,19 +2703,19 @@ namespace PrineDor.SDK.Document
                         string strText = OCRRawDataFields[i].Text;
                         if (strText.Contains("CEDULA"))
                         {
-                            dif = OCRRawDataFields[i].Aoi.X + 15;
-                            dif2 = OCRRawDataFields[i].Aoi.Y + 285;
+                            nFaceX = OCRRawDataFields[i].Aoi.X + 15;
+                            nFaceY = OCRRawDataFields[i].Aoi.Y + 285;
 
-                            rt = OCRRawDataFields[i].Aoi.X + 670;
-                            rt2 = OCRRawDataFields[i].Aoi.Y + 1070;
+                            nSignatureX = OCRRawDataFields[i].Aoi.X + 670;
+                            nSignatureY = OCRRawDataFields[i].Aoi.Y + 1070;
                             break;
                         }
                     }
 
 
-                    sDocumentInfo.FaceImage = GetImage(strImage, dif, dif2, fw, f2h);
+                    sDocumentInfo.FaceImage = GetImage(strImage, nFaceX, nFaceY, nFaceWidth, nFaceHeight);
 
-                    sDocumentInfo.SignatureImage = GetImage(strImage, rt, rt2, rtw, rth);
+                    sDocumentInfo.SignatureImage = GetImage(strImage, nSignatureX, nSignatureY, nSignatureWidth, nSignatureHeight);
 
                     for (int i = 0; i < OCRRawDataFields.Length; i++)
                     {
@@ -2914,14 +2914,14 @@ namespace PrineDor.SDK.Document
 
                         else if (strNext == "DocumentNumber" && (strText.Contains("DOCUMENT") || strText.Count(char.IsDigit) > 8))
                         {
-                            int add = 2;
+                            int nOffset = 2;
                             if (strText.Count(char.IsDigit) > 8)
                             {
-                                add = 0;
+                                nOffset = 0;
                             }
-                            if (i + add < OCRRawDataFields.Length)
+                            if (i + nOffset < OCRRawDataFields.Length)
                             {
-                                strText = OCRRawDataFields[i + add].Text;
+                                strText = OCRRawDataFields[i + nOffset].Text;
                                 strText = Regex.Replace(strText, @"[^\p{L}0-9\s@#\-.+,/]", "");
                                 if (strText == string.Empty)
                                 {
@@ -2930,9 +2930,9 @@ namespace PrineDor.SDK.Document
 
                                 sField.Label = FieldLabel_DOC_Number;
                                 sField.Text = strText;
-                                sField.Score = OCRRawDataFields[i + add].Score;
-                                sField.Aoi = OCRRawDataFields[i + add].Aoi;
-                                sField.FieldSource = OCRRawDataFields[i + add].FieldSource;
+                                sField.Score = OCRRawDataFields[i + nOffset].Score;
+                                sField.Aoi = OCRRawDataFields[i + nOffset].Aoi;
+                                sField.FieldSource = OCRRawDataFields[i + nOffset].FieldSource;
 
                                 sDocumentInfo.Fields.Add(sField);
 
