@@ -872,8 +872,7 @@ namespace PrineDor.SDK.Document
             states.Add("Wisconsin");
             states.Add("Wyoming");
 
-            SBestMatch sBestMatch;
-            sBestMatch = new SBestMatch();
+            SBestMatch sBestMatch = new SBestMatch();
 
             foreach (var field in OCRRawDataFields)
             {
